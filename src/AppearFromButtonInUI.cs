@@ -1,0 +1,20 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class AppearFromButtonInUI : MonoBehaviour
+{
+    private RectTransform _tr;
+
+    [SerializeField]
+    private Vector2 _offset = Vector2.up * 120;
+
+    private void OnEnable()
+    {
+        _tr = GetComponent<RectTransform>();
+        _tr.DOKill();
+        // Shifts down by the offset, then slides back to its starting place over 1s after a 0.2s
+        // delay.
+        _tr.anchoredPosition -= _offset;
+        _tr.DOAnchorPos(_tr.anchoredPosition + _offset, 1).SetDelay(0.2f);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Localisation
+{
+	/// <summary>
+	/// simpleText is 0, the default of an unset TextFontType.
+	/// </summary>
+	public enum TextFontType
+	{
+		simpleText,
+		buttons
+	}
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Runtime.InteropServices;
+using UnityEngine;
+
+namespace Spine
+{
+	public enum BlendMode
+	{
+		Normal,
+		Additive,
+		Multiply,
+		Screen
+	}
+	public interface IConstraint : IUpdatable
+	{
+		int Order { get; }
+	}
+	public interface IHasRendererObject
+	{
+		object RendererObject { get; }
+	}
+	public interface IUpdatable
+	{
+		void Update();
+	}
+
+	public enum MixDirection
+	{
+		In,
+		Out
+	}
+
+	public enum MixPose
+	{
+		Setup,
+		Current,
+		CurrentLayered
+	}
+
+	public enum PositionMode
+	{
+		Fixed,
+		Percent
+	}
+
+	public enum RotateMode
+	{
+		Tangent,
+		Chain,
+		ChainScale
+	}
+
+	public enum SpacingMode
+	{
+		Length,
+		Fixed,
+		Percent
+	}
+
+	public interface TextureLoader
+	{
+		void Load(AtlasPage page, string path);
+
+		void Unload(object texture);
+	}
+
+	public enum TextureWrap
+	{
+		MirroredRepeat,
+		ClampToEdge,
+		Repeat
+	}
+	/// <summary>
+	/// OnlyTranslation (7) sets bits 1, 2 and 4, so it includes NoRotationOrReflection and NoScale.
+	/// NoScaleOrReflection (6) is NoScale plus bit 4.
+	/// </summary>
+	[Flags]
+	public enum TransformMode
+	{
+		Normal = 0,
+		OnlyTranslation = 7,
+		NoRotationOrReflection = 1,
+		NoScale = 2,
+		NoScaleOrReflection = 6
+	}
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using UserStats;
+using UserStats.Common;
+using UserStats.Configs;
+using UserStats.Data;
+using UserStats.Gold;
+using Zenject;
+
+/// <summary>
+/// Builds one stats handler from the configs and shares it as a singleton to everything that
+/// injects it.
+/// </summary>
+public class UserStatInstaller : MonoInstaller<UserStatInstaller>
+{
+    [SerializeField]
+    private ScoreConfig _scoreConfig;
+
+    [SerializeField]
+    private GoldConfig _goldConfig;
+
+    [SerializeField]
+    private WinLoseInRow _winLoseInRowConfig;
+
+    [SerializeField]
+    private UserStatsDataSteam _statsSteam;
+    
+    [SerializeField]
+    private UserStatsDataMobile _statsMOblie;
+
+    public override void InstallBindings()
+    {
+        // Only the mobile stats data is used here; the Steam field is not read.
+        IUserStatsData statsConfig = _statsMOblie;
+        UserStatsHandler score = new UserStatsHandler(_scoreConfig, _goldConfig, _winLoseInRowConfig, statsConfig);
+        Container.Bind<UserStatsHandler>().FromInstance(score).AsSingle();
+    }
+}
