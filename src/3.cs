@@ -52,8 +52,6 @@ public enum SHOOT_RESULT
 	MISS
 }
 
-public delegate void ShipPlaceEvent(ShipKeeper shipKeeper);
-
 public delegate void ShipSinkedEvent(int hitCell, List<int> cells, int shipType, int shipVariant, int startCellId);
 
 public delegate void ShootEvent(int cellId);

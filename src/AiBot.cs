@@ -137,7 +137,7 @@ public class AiBot : BattleController {
                 return;
             for (int i = 0; i < m_lastHitCell.m_cell.BorderCell.Length; i++) {
                 Cell cell = m_lastHitCell.m_cell.BorderCell[i];
-                if (cell != null && cell.state == Cell.CELL_STATE.FREE) {
+                if (cell != null && cell.state == Cell.CELL_STATE.EMPTY) {
                     if (m_targetDirection == SHIP_DIRECTION.VERTICAL || m_targetDirection == SHIP_DIRECTION.UNKNOWN) {
                         if (i == 0 || i == 4) {
                             m_cellToCheck.Add(cell.cellKeeper);
@@ -249,7 +249,7 @@ public class AiBot : BattleController {
         List<CellKeeper> toRemove = new List<CellKeeper>();
 
         foreach (CellKeeper ck in m_cellToCheck) {
-            if (ck != null && ck.m_cell.state != Cell.CELL_STATE.FREE)
+            if (ck != null && ck.m_cell.state != Cell.CELL_STATE.EMPTY)
                 toRemove.Add(ck);
         }
 
@@ -279,7 +279,7 @@ public class AiBot : BattleController {
             List<Cell> cellToShoot = new List<Cell>();
             List<CellKeeper> cksToMove;
             foreach (Cell cell in m_EnemyBoard.Board) {
-                if (cell.state == Cell.CELL_STATE.FREE) {
+                if (cell.state == Cell.CELL_STATE.EMPTY) {
                     cksToMove = new List<CellKeeper>();
                     if (ShipPlacer.TryPlace(cell.cellKeeper, shipzToFit, ref cksToMove, true)) {
                         cellToShoot.Add(cell);
@@ -307,13 +307,13 @@ public class AiBot : BattleController {
 
                         foreach (Cell c in cellToShoot) {
                             int borderCountFree = 0;
-                            if (c.BorderCell[0] != null && c.BorderCell[0].state == Cell.CELL_STATE.FREE)
+                            if (c.BorderCell[0] != null && c.BorderCell[0].state == Cell.CELL_STATE.EMPTY)
                                 borderCountFree += 1;
-                            if (c.BorderCell[2] != null && c.BorderCell[2].state == Cell.CELL_STATE.FREE)
+                            if (c.BorderCell[2] != null && c.BorderCell[2].state == Cell.CELL_STATE.EMPTY)
                                 borderCountFree += 1;
-                            if (c.BorderCell[4] != null && c.BorderCell[4].state == Cell.CELL_STATE.FREE)
+                            if (c.BorderCell[4] != null && c.BorderCell[4].state == Cell.CELL_STATE.EMPTY)
                                 borderCountFree += 1;
-                            if (c.BorderCell[6] != null && c.BorderCell[6].state == Cell.CELL_STATE.FREE)
+                            if (c.BorderCell[6] != null && c.BorderCell[6].state == Cell.CELL_STATE.EMPTY)
                                 borderCountFree += 1;
                             if (borderCountFree == 4)
                                 bestCells.Add(c);
@@ -352,7 +352,7 @@ public class AiBot : BattleController {
         if (blindShoot) {
             List<Cell> cellToShoot = new List<Cell>();
             foreach (Cell c in m_EnemyBoard.Board) {
-                if (c.state == Cell.CELL_STATE.FREE)
+                if (c.state == Cell.CELL_STATE.EMPTY)
                     cellToShoot.Add(c);
             }
             if (cellToShoot.Count > 0) {
@@ -377,7 +377,7 @@ public class AiBot : BattleController {
             for (int i = 0; i < sourceCells.Count; i++) {
                 Cell cellz = sourceCells[i];
                 for (int j = 0; j < cellz.BorderCell.Length; j++) {
-                    if (cellz.BorderCell[j] != null && cellz.BorderCell[j].state != Cell.CELL_STATE.FREE)
+                    if (cellz.BorderCell[j] != null && cellz.BorderCell[j].state != Cell.CELL_STATE.EMPTY)
                         continue;
                     freeBorder.Add(cellz);
                     break;

@@ -343,7 +343,7 @@ public class BattleController : MonoBehaviour
 			if (hitInfo.collider.CompareTag("TargetCell"))
 			{
 				CellKeeper ck = hitInfo.collider.gameObject.GetComponent<CellKeeper>();
-				if (ck != null && ck.m_cell.state == Cell.CELL_STATE.EMTY)
+				if (ck != null && ck.m_cell.state == Cell.CELL_STATE.EMPTY)
 				{
 					if (previous != ck)
 					{
@@ -405,7 +405,7 @@ public class BattleController : MonoBehaviour
 		if (m_battleSystem.PlayerReady && m_battleSystem.EnemyReady)
 		{
 			if (_avatarHandlerEnemy != null)
-				_avatarHandlerEnemy.KillWaitingAnimation();
+				_avatarHandlerEnemy.KillWaitingAnimation(true);
 
 
 			_firshShoot = true;
@@ -654,7 +654,7 @@ public class BattleController : MonoBehaviour
 			if (hitInfo.collider.CompareTag("TargetCell"))
 			{
 				CellKeeper ck = hitInfo.collider.gameObject.GetComponent<CellKeeper>();
-				if (ck != null && ck.m_cell.state == Cell.CELL_STATE.EMTY)
+				if (ck != null && ck.m_cell.state == Cell.CELL_STATE.EMPTY)
 				{
 					ck.ShowSelectingAnimation();
 					MusicManager.Instance.PlaySound(SoundType.ClickOnEnemyCell);
@@ -838,7 +838,7 @@ public class BattleController : MonoBehaviour
 
 							foreach(Cell bordedCell in ck.m_cell.BorderCell)
 							{
-								if (bordedCell != null && bordedCell.state == Cell.CELL_STATE.EMTY)
+								if (bordedCell != null && bordedCell.state == Cell.CELL_STATE.EMPTY)
 								{
 									StartCoroutine(IShowArround(bordedCell, del));
 								}
@@ -1278,14 +1278,14 @@ public class BattleController : MonoBehaviour
 		// shots.
 		foreach (Cell c in ship.ship.Cells)
 		{
-			if (c.state == Cell.CELL_STATE.EMTY)
+			if (c.state == Cell.CELL_STATE.EMPTY)
 			{
 				ExplodeCell(c.cellKeeper, SHOOT_RESULT.HIT, true, false, true);
 				
 				float del = 3.5f;
 				foreach (Cell bordedCell in c.cellKeeper.m_cell.BorderCell)
 				{
-					if (bordedCell != null && bordedCell.state == Cell.CELL_STATE.EMTY)
+					if (bordedCell != null && bordedCell.state == Cell.CELL_STATE.EMPTY)
 					{
 						StartCoroutine(IShowArround(bordedCell, del));
 					}
@@ -1378,7 +1378,7 @@ public class BattleController : MonoBehaviour
 	{
 		// Before the first turn starts, a switch request only records who moves first, which
 		// StartBattle reads later.
-		if (State == BATTLE_CONTROLLER_STATE.NONE)
+		if (State == BATTLE_CONTROLLER_STATE.WAIT_SHIPS)
 		{
 			m_battleSystem.FirstMove = playerMove;
 		}
@@ -1447,20 +1447,5 @@ public class BattleController : MonoBehaviour
 
 	public void EnemyAvatarClick()
 	{
-	}
-}
-
-/// <summary>
-/// CellId is -1 when the result is a sunk ship rather than a single cell.
-/// </summary>
-struct CellHitResult
-{
-	public int CellId;
-	public SHOOT_RESULT Result;
-
-	public CellHitResult(int id, SHOOT_RESULT res)
-	{
-		CellId = id;
-		Result = res;
 	}
 }

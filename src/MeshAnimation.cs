@@ -4,6 +4,7 @@ using DG.Tweening;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
+using RotateMode = DG.Tweening.RotateMode;
 
 /// <summary>
 /// Plays a shot's flight spin and scale pulse, then swaps the flying mesh for a sprite and keeps

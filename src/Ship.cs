@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Animations.Spine;
-using Game;
 using Skin.Spine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Animations.Spine;
-using Game;
 using Skin.Spine;
 using System.Collections;
 using System.Collections.Generic;

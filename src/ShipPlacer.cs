@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Sea.Network;
 
 public class ShipPlacer
 	:MonoBehaviour
@@ -185,7 +184,7 @@ public class ShipPlacer
 			startCell = shipP.ship.startCell.cellKeeper;
 		}
 
-		this.ShipReleasePlace(shipP);
+		ShipReleasePlace(shipP);
 		
 		foreach (CellKeeper cell in m_activeCells)
 		{
@@ -237,9 +236,9 @@ public class ShipPlacer
 				CellKeeper startCell = shipKeeper.ship.startCell.cellKeeper;
 				if(startCell != null)
 				{
-					this.ShipReleasePlace(shipKeeper);
+					ShipReleasePlace(shipKeeper);
 					List<CellKeeper> activeCells = null;
-					bool placed = this.TryPlace(startCell, shipKeeper, ref activeCells, false);
+					bool placed = TryPlace(startCell, shipKeeper, ref activeCells, false);
 					ShipTakePlace(shipKeeper, placed);
 					if(!placed)
 					{
@@ -391,7 +390,7 @@ public class ShipPlacer
 	{
 		// m_activeCells becomes the ship cells plus their ring, so the next frame can reset
 		// exactly these cells to FREE.
-		bool cantBePlaced = !this.TryPlace(ck, shipkeeper, ref m_activeCells);
+		bool cantBePlaced = !TryPlace(ck, shipkeeper, ref m_activeCells);
 
 
 		List<CellKeeper> borderCell = new List<CellKeeper>();
@@ -568,7 +567,7 @@ public class ShipPlacer
 	{
         MusicManager.Instance.PlaySound(SoundType.RoundBeggin);
         MusicManager.Instance.PlaySound(SoundType.BackgoundMusicOnPlay);
-        this.m_battleSystem.PlayerMoveTimerStart(false);
+        this.m_battleSystem.PlayerMoveTimerStart(false, 0f);
 
 		if(_boardSprite != null)
 		{
@@ -964,7 +963,7 @@ public class ShipPlacer
 				// cell was shotted wrongly
 				if(checkShottedCell)
 				{
-					if(cellKeeper.m_cell.state != Cell.StateCell.NONE)
+					if(cellKeeper.m_cell.state != Cell.CELL_STATE.EMPTY)
 					{
 						collided = true;
 						break;
@@ -977,7 +976,7 @@ public class ShipPlacer
 					{
 						if(cell.ship != null)
 						{
-							if(!checkShottedCell || cellKeeper.m_cell.state == Cell.StateCell.NONE)
+							if(!checkShottedCell || cellKeeper.m_cell.state == Cell.CELL_STATE.EMPTY)
 							{
 								collided = true;
 								break;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Common;
-using Analytics.Tools;
 using UnityEngine.UI;
 using Localisation;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Common.UserStats.Data;
+using UserStats.Data;
 using DG.Tweening;
 using Localisation;
 using UnityEngine;

@@ -232,7 +232,7 @@ namespace Systems
         /// </summary>
         void OnPlayerShootResult(int cellid, SHOOT_RESULT result)
         {
-            if (!_gameSettings.GameFinish && result == SHOOT_RESULT.SHIP_HIT)
+            if (!_gameSettings.GameFinish && result == SHOOT_RESULT.HIT)
             {
 
                 if (_isFirstShoot)

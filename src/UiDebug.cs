@@ -1,0 +1,4 @@
+public static class UiDebug
+{
+    public static bool IS_DEBUG = false;
+}
