@@ -187,7 +187,9 @@ namespace UnityEngine
 		public void SetColor(string n, Color c) { m_values[n] = c; }
 		public void SetFloat(string n, float f) { m_values[n] = f; }
 		public void SetTexture(string n, Texture t) { m_values[n] = t; }
+		public Color GetColor(string n) => m_values.TryGetValue(n, out object c) && c is Color color ? color : Color.white;
 		public void Clear() { m_values.Clear(); }
+		internal void CopyFrom(MaterialPropertyBlock other) { m_values.Clear(); foreach (var p in other.m_values) m_values[p.Key] = p.Value; }
 	}
 
 	public class Renderer : Component
@@ -208,8 +210,8 @@ namespace UnityEngine
 		public Material[] sharedMaterials { get { return new[] { m_Material }; } set { m_Material = value.FirstOrDefault(); } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
-		public void SetPropertyBlock(MaterialPropertyBlock block) { m_block = block; }
-		public void GetPropertyBlock(MaterialPropertyBlock block) { }
+		public void SetPropertyBlock(MaterialPropertyBlock block) { m_block = new MaterialPropertyBlock(); m_block.CopyFrom(block); }
+		public void GetPropertyBlock(MaterialPropertyBlock block) { if (m_block != null) block.CopyFrom(m_block); else block.Clear(); }
 	}
 
 	public class SpriteRenderer : Renderer
