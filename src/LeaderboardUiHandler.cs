@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UserStats.Common;
+using UserStats.Data;
 using Zenject;
 
 public class LeaderboardUiHandler : MonoBehaviour
@@ -24,6 +25,28 @@ public class LeaderboardUiHandler : MonoBehaviour
     private void Awake()
     {
         ResetUI();
+    }
+
+    /// <summary>
+    /// Asks the handler for the leaderboard; the answer fills the cells.
+    /// </summary>
+    private void Start()
+    {
+        _userStatsHandler.GetLeaderBoard(ShowLeaderBoard, _needUpdateLeaderBoard);
+    }
+
+    /// <summary>
+    /// Shows one cell per entry, in list order; entries beyond the cells are not shown.
+    /// </summary>
+    private void ShowLeaderBoard(List<LeaderboardUsers> users)
+    {
+        ResetUI();
+        for (int i = 0; i < users.Count && i < ListOfLeaderboardCells.Count; i++)
+        {
+            // The cell is activated first, so its Awake has fetched its Image before SetPlayer uses it.
+            ListOfLeaderboardCells[i].gameObject.SetActive(true);
+            ListOfLeaderboardCells[i].SetPlayer(users[i].Rank, users[i].Icon, users[i].Name, users[i].Score, users[i].IsMe);
+        }
     }
 
     /// <summary>

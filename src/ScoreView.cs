@@ -4,7 +4,7 @@ using UserStats.Common;
 using Zenject;
 
 /// <summary>
-/// Holds the score and gold texts and the injected stats handler.
+/// Shows the injected stats handler's total score and gold in its two texts on start.
 /// </summary>
 public class ScoreView : MonoBehaviour
 {
@@ -19,5 +19,7 @@ public class ScoreView : MonoBehaviour
 
     private void Start()
     {
+        _score.text = _userStats.TotalScore.ToString();
+        _gold.text = _userStats.TotalGold.ToString();
     }
 }

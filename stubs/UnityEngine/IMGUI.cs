@@ -29,7 +29,7 @@ namespace UnityEngine
 		}
 		public static void Label(string text, params GUILayoutOption[] options) { s_lines.Add(text); }
 		public static void Box(string text, params GUILayoutOption[] options) { s_lines.Add("| " + text + " |"); }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { Box(content.text ?? (content.image != null ? content.image.name : "")); }
+		public static void Box(GUIContent content, params GUILayoutOption[] options) { Box(content.image != null ? content.image.name : ""); }
 		public static void BeginArea(Rect rect) { }
 		public static void EndArea() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
@@ -41,5 +41,5 @@ namespace UnityEngine
 	}
 
 	public sealed class GUILayoutOption { }
-	public class GUIContent { public string text; public Texture image; public GUIContent(string text) { this.text = text; } public GUIContent(Texture image) { this.image = image; } }
+	public class GUIContent { public Texture image; public GUIContent(Texture image) { this.image = image; } }
 }

@@ -93,8 +93,12 @@ namespace UserStats.Data
             _leaderboard = new List<LeaderboardUsers>();
         }
 
+        /// <summary>
+        /// The stats live in _stats, so loading only marks the data as ready.
+        /// </summary>
         public void Load()
         {
+            _isLoaded = true;
         }
 
         public void Save()
@@ -103,33 +107,48 @@ namespace UserStats.Data
 
         public bool IsDataLoaded()
         {
-            return false;
+            return _isLoaded;
         }
 
         public bool IsError()
         {
-            return false;
+            return _isError;
         }
 
         public int GetCurrentStat(string id)
         {
-            // Every stat reads 1 whatever is set, so totals shown in the debug panel stay fixed.
-            return 1;
+            // An id that was never set reads 0.
+            int value;
+            return _stats.TryGetValue(id, out value) ? value : 0;
         }
 
         public void SetCurrentStat(string id, int value)
         {
+            _stats[id] = value;
         }
 
         /// <summary>
-        /// The callback is never invoked here, so DebugUserStats keeps a null leaderboard.
+        /// Steam's leaderboard service is not had, so the board holds only this player's own entry, rebuilt
+        /// from the current TotalScore on every call (forceGet changes nothing); the callback is called at once.
         /// </summary>
         public void GetLeaderboardUsers(Action<List<LeaderboardUsers>> callBack, bool forceGet = false)
         {
+            _leaderboard.Clear();
+            _leaderboard.Add(new LeaderboardUsers { Rank = 1, Name = UserInfo.UserName, Score = GetCurrentStat("TotalScore"), IsMe = true });
+            _isLoadedLeaderBoard = true;
+
+            callBack(_leaderboard);
         }
 
+        /// <summary>
+        /// Sets every held stat to 0.
+        /// </summary>
         public void ResetData()
         {
+            foreach (string id in new List<string>(_stats.Keys))
+            {
+                _stats[id] = 0;
+            }
         }
     }
 }
