@@ -1,4 +1,5 @@
 // The game's scenes as the Unity project held them: each a builder that makes its objects.
+using Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -8,9 +9,19 @@ namespace Host
 	{
 		public const string First = "FirstScene";
 
+		/// <summary>Registers every scene, in the build order of SceneConstsName.</summary>
 		public static void Register()
 		{
-			SceneManager.RegisterScene(First, () => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
+			SceneManager.RegisterScene(SceneConstsName.FirstScene, BuildFirstScene);
+			SceneManager.RegisterScene(SceneConstsName.MainMenu, BuildMainMenu);
+			SceneManager.RegisterScene(SceneConstsName.Game, BuildGame);
+			SceneManager.RegisterScene(SceneConstsName.NetworkLobby, BuildNetworkLobby);
+			SceneManager.RegisterScene(SceneConstsName.Settings, BuildSettings);
+			SceneManager.RegisterScene(SceneConstsName.AchievememntTest, BuildTestAchv);
+			SceneManager.RegisterScene(SceneConstsName.GoToNetworkScene, BuildGoToNetworkScene);
 		}
+
+		static void BuildNetworkLobby() { }
+		static void BuildGoToNetworkScene() { }
 	}
 }

@@ -1,8 +1,9 @@
-// Prints what a player would see: the active scenes, panels with their texts, the boards and the log.
+// Prints what a player would see: the active scenes, the active panels with their texts and controls, the boards and the log.
 using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -13,13 +14,50 @@ namespace Host
 		public static string Print()
 		{
 			var sb = new StringBuilder();
-			sb.AppendLine("== scene: " + SceneManager.GetActiveScene().name);
+			sb.AppendLine("== scenes: " + string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name))
+				+ " (active: " + SceneManager.GetActiveScene().name + ")");
+			foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null))
+				PrintUi(canvas.transform, 0, sb);
+			foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>().Where(t => t.text.Length > 0))
+				sb.AppendLine(t.name + ": " + t.text);
+			foreach (string l in GUILayout.Drawn) sb.AppendLine("gui: " + l);
+			Boards.Print(sb);
 			lock (Debug.Lines)
 			{
 				foreach (string l in Debug.Lines.Skip(s_logShown)) sb.AppendLine("log: " + l);
 				s_logShown = Debug.Lines.Count;
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>One line a control or text, indented under its panel; inactive objects are not seen.</summary>
+		static void PrintUi(Transform t, int depth, StringBuilder sb)
+		{
+			if (!t.gameObject.activeInHierarchy) return;
+			string line = Describe(t.gameObject);
+			if (line != null) sb.Append(' ', depth * 2).AppendLine(line);
+			foreach (Transform child in t) PrintUi(child, line != null ? depth + 1 : depth, sb);
+		}
+
+		static string Describe(GameObject go)
+		{
+			if (go.GetComponent<Button>() is Button b) return "[" + go.name + "]" + (b.interactable ? "" : " (disabled)") + Caption(go);
+			if (go.GetComponent<Toggle>() is Toggle t) return "[" + (t.isOn ? "x" : " ") + "] " + go.name + (t.interactable ? "" : " (locked)") + Caption(go);
+			if (go.GetComponent<Slider>() is Slider s) return go.name + " = " + s.value.ToString("0.#");
+			if (go.GetComponent<Dropdown>() is Dropdown d) return go.name + " = " + d.captionText?.text + " <" + string.Join(" | ", d.options.Select(o => o.text)) + ">";
+			if (go.GetComponent<Spine.Unity.SkeletonGraphic>() is Spine.Unity.SkeletonGraphic g) return go.name + ": skin " + g.Skeleton?.Skin?.Name;
+			if (go.GetComponent<Text>() is Text x)
+			{
+				if (x.text.Length == 0 || go.transform.parent?.GetComponent<Selectable>() != null) return null;
+				return go.name + ": " + x.text;
+			}
+			return go.GetComponent<Canvas>() != null || go.transform.childCount > 0 && go.GetComponentsInChildren<Text>().Length > 0 ? go.name + ":" : null;
+		}
+
+		static string Caption(GameObject go)
+		{
+			Text t = go.GetComponentsInChildren<Text>().FirstOrDefault(x => x.text.Length > 0);
+			return t != null ? " " + t.text : "";
 		}
 	}
 }

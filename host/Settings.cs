@@ -15,6 +15,10 @@ namespace Host
 		{
 			string prefs = Environment.GetEnvironmentVariable("BATTLESHIP_PREFS_DIR");
 			PlayerPrefs.Open(string.IsNullOrEmpty(prefs) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".battleship") : prefs);
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BATTLESHIP_SHEETS_DIR")))
+				Environment.SetEnvironmentVariable("BATTLESHIP_SHEETS_DIR", Path.Combine(AppContext.BaseDirectory, "spreadsheets"));
+			string name = Environment.GetEnvironmentVariable("BATTLESHIP_PLAYER_NAME");
+			if (!string.IsNullOrEmpty(name)) PlayerPrefs.SetString("UserName", name);
 			NetAddress = Environment.GetEnvironmentVariable("BATTLESHIP_NET_ADDRESS") ?? NetAddress;
 			if (int.TryParse(Environment.GetEnvironmentVariable("BATTLESHIP_NET_PORT"), out int port)) NetPort = port;
 			if (float.TryParse(Environment.GetEnvironmentVariable("BATTLESHIP_TIME_SCALE"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float scale)) TimeScale = scale;

@@ -65,8 +65,9 @@ public class LanguageMenu : MonoBehaviour
 
     public void ApplyLanguage()
     {
-        // Applying makes the current language the one restored on cancel.
+        // Applying saves the current language and makes it the one restored on cancel.
         _oldLanguage = SettingsSystem.Language;
+        SettingsSystem.SaveSettings();
         UpdateCanvas();
     }
 

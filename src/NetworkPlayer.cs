@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Networking;
-public class NetworkPlayer : NetworkBehaviour
+public partial class NetworkPlayer : NetworkBehaviour
 {
 	[SyncVar(hook = "OnChangeTimer")]
 	public float m_moveTimer;
@@ -72,7 +72,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdPlayerReady()
 	{
-		RpcPlayerReady();
+		CallRpcPlayerReady();
 	}
 	[ClientRpc]
 	public void RpcPlayerReady()
@@ -86,7 +86,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdSendShoot(int cellId)
 	{
-		RpcReceiveShoot(cellId);
+		CallRpcReceiveShoot(cellId);
 	}
 	[ClientRpc]
 	public void RpcReceiveShoot(int cellId)
@@ -101,7 +101,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdEnenyShowRemainShip(int hitCell, int[] cells, int shipType, int shipVariant, int startCellId)
 	{
-		RpcEnenyShowRemainShip(hitCell, cells, shipType, shipVariant, startCellId);
+		CallRpcEnenyShowRemainShip(hitCell, cells, shipType, shipVariant, startCellId);
 	}
 	[ClientRpc]
 	public void RpcEnenyShowRemainShip(int hitCell, int[] cells, int shipType, int shipVariant, int startCellId)
@@ -115,7 +115,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdSendShootResult(int cellId, int result)
 	{
-		RpcReceiveShootResult(cellId, result);
+		CallRpcReceiveShootResult(cellId, result);
 	}
 
 	[ClientRpc]
@@ -130,7 +130,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdSendShipSinked(int hitCell, int[] cells, int shipType, int shipVariant, int startCellId)
 	{
-		RpcReceiveShipSinked(hitCell, cells, shipType, shipVariant, startCellId);
+		CallRpcReceiveShipSinked(hitCell, cells, shipType, shipVariant, startCellId);
 	}
 
 	[ClientRpc]
@@ -145,7 +145,7 @@ public class NetworkPlayer : NetworkBehaviour
 	public void CmdPlayerLoose()
 	{
 		Debug.Log("CmdPlayerInactive");
-		RpcPlayerLoose();
+		CallRpcPlayerLoose();
 	}
 	[ClientRpc]
 	public void RpcPlayerLoose()
@@ -159,7 +159,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdSwitchToEnemyTurn(bool enemyMove)
 	{
-		RpcSwitchToPlayerTurn(enemyMove);
+		CallRpcSwitchToPlayerTurn(enemyMove);
 	}
 	[ClientRpc]
 	public void RpcSwitchToPlayerTurn(bool playerMove)
@@ -173,7 +173,7 @@ public class NetworkPlayer : NetworkBehaviour
 	public void CmdPlayerInactive()
 	{
 		Debug.Log("CmdPlayerInactive");
-		RpcPlayerInactiven();
+		CallRpcPlayerInactiven();
 	}
 
 	[ClientRpc]
@@ -188,7 +188,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdRevengeRequest()
 	{
-		RpcRevengeRequest();
+		CallRpcRevengeRequest();
 	}
 	[ClientRpc]
 	public void RpcRevengeRequest()
@@ -202,7 +202,7 @@ public class NetworkPlayer : NetworkBehaviour
 	[Command]
 	public void CmdStateChanged(int state)
 	{
-		RpcStateChanged(state);
+		CallRpcStateChanged(state);
 	}
 	[ClientRpc]
 	public void RpcStateChanged(int state)

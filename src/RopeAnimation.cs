@@ -9,8 +9,8 @@ public class RopeAnimation : MonoBehaviour
 
     public void OnEnable()
     {
-        _rect.DOComplete(false);
         _rect = GetComponent<RectTransform>();
+        _rect.DOComplete(false);
         // Starts 450 above its place and bounces to ServerPos-20, then +20, then settles on
         // ServerPos over 1.3s.
         _rect.anchoredPosition += Vector2.up * 450;

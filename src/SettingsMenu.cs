@@ -79,19 +79,20 @@ public class SettingsMenu : MonoBehaviour
             ExitButton.SetActive(false);
         }
 
-        // Levels are 1 easy, 2 normal, 3 hard; any other stored value falls back to normal.
+        // Levels are 1 easy, 2 normal, 3 hard; any other stored value falls back to normal. The
+        // level's toggle is switched on first, since each handler returns while its toggle is off.
         switch (m_settings.BotAILevel)
         {
             case 1:
+                _botToggleEasy.isOn = true;
                 SetEasyBot();
                 break;
-            case 2:
-                SetNormalBot();
-                break;
             case 3:
+                _botToggleHard.isOn = true;
                 SetHardBot();
                 break;
             default:
+                _botToggleNormal.isOn = true;
                 SetNormalBot();
                 break;
         }

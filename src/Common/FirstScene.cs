@@ -67,6 +67,7 @@ namespace Common
             Time.maximumDeltaTime = 0.033f;
 
             UserInfo.LoadAllDataFromPlayerPrefs();
+            CreateCursorSkin();
         }
 
         void SetSteamLanguage()

@@ -69,12 +69,17 @@ namespace UnityEngine
 		}
 		// Critically damped spring, as Unity documents SmoothDamp.
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
+			=> SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
 			smoothTime = Mathf.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime, x = omega * Time.deltaTime;
+			float omega = 2f / smoothTime, x = omega * deltaTime;
 			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
 			Vector3 change = current - target;
-			Vector3 temp = (currentVelocity + change * omega) * Time.deltaTime;
+			float maxChange = maxSpeed * smoothTime;
+			if (change.magnitude > maxChange) change = change.normalized * maxChange;
+			target = current - change;
+			Vector3 temp = (currentVelocity + change * omega) * deltaTime;
 			currentVelocity = (currentVelocity - temp * omega) * exp;
 			Vector3 output = target + (change + temp) * exp;
 			if (Dot(target - current, output - target) > 0f) { output = target; currentVelocity = zero; }

@@ -15,6 +15,7 @@ namespace UnityEngine.Events
 	{
 		public Object target;
 		public string methodName;
+		public bool hasBoolArgument, boolArgument;
 	}
 
 	[Serializable]
@@ -24,9 +25,11 @@ namespace UnityEngine.Events
 		internal int PersistentCount => m_PersistentCalls.Count;
 		protected void InvokePersistent(object[] args)
 		{
+			object[] eventArgs = args;
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
 			{
 				if (!Object.IsAlive(call.target)) continue;
+				args = call.hasBoolArgument ? new object[] { call.boolArgument } : eventArgs;
 				MethodInfo mi = null;
 				for (Type t = call.target.GetType(); t != null && mi == null; t = t.BaseType)
 					mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
@@ -36,9 +39,9 @@ namespace UnityEngine.Events
 				catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			}
 		}
-		internal void AddPersistent(Delegate d)
+		internal void AddPersistent(Delegate d, bool? boolArgument = null)
 		{
-			m_PersistentCalls.Add(new PersistentCall { target = (Object)d.Target, methodName = d.Method.Name });
+			m_PersistentCalls.Add(new PersistentCall { target = (Object)d.Target, methodName = d.Method.Name, hasBoolArgument = boolArgument.HasValue, boolArgument = boolArgument ?? false });
 		}
 	}
 
@@ -67,6 +70,8 @@ namespace UnityEngine.Events
 	{
 		public static void AddPersistentListener(UnityEvent e, UnityAction call) { e.AddPersistent(call); }
 		public static void AddPersistentListener<T0>(UnityEvent<T0> e, UnityAction<T0> call) { e.AddPersistent(call); }
+		public static void AddVoidPersistentListener(UnityEventBase e, UnityAction call) { e.AddPersistent(call); }
+		public static void AddBoolPersistentListener(UnityEventBase e, UnityAction<bool> call, bool argument) { e.AddPersistent(call, argument); }
 	}
 }
 
