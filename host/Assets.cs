@@ -33,6 +33,15 @@ namespace Host
 			return (T)a;
 		}
 
+		/// <summary>An asset by name, made now if no scene has asked for it yet.</summary>
+		public static ScriptableObject Named(string name)
+		{
+			if (!All.ContainsKey(name))
+				foreach (var p in typeof(Assets).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+					if (typeof(ScriptableObject).IsAssignableFrom(p.PropertyType)) p.GetValue(null);
+			return All.TryGetValue(name, out ScriptableObject a) ? a : throw new ArgumentException("no asset " + name + "; assets: " + string.Join(", ", All.Keys));
+		}
+
 		/// <summary>Forgets every asset: the next run of the game starts with fresh ones.</summary>
 		public static void Reset() { s_made.Clear(); All.Clear(); }
 
@@ -102,7 +111,8 @@ namespace Host
 		});
 
 		// ---- player stats and the spreadsheet configs ----
-		public static GoogleCredentials Credentials => Once("GoogleCredentials", () => Asset<GoogleCredentials>("", ("SpreadSheet", "BattleshipConfig")));
+		public static GoogleCredentials Credentials => Once("GoogleCredentials", () => Asset<GoogleCredentials>("", ("SpreadSheet", "BattleshipConfig"),
+			("_ClientId", "battleship-client"), ("_ClientSecret", "battleship-secret"), ("_AccessCode", ""), ("_AccessToken", ""), ("_RefreshToken", "")));
 		public static GoogleSpreadSheet SpreadSheet => Once("GoogleSpreadSheet", () => Asset<GoogleSpreadSheet>("", ("_credentials", Credentials), ("SpreadSheetName", "BattleshipConfig")));
 		public static ScoreConfig Score => Once("ScoreConfig", () => Asset<ScoreConfig>("", ("Spreadsheet", Credentials), ("_scoreData", new List<ScoreData>
 		{

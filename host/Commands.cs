@@ -43,6 +43,7 @@ namespace Host
 					case "dropdown": SelectOption(Find<Dropdown>(words[1]), string.Join(" ", words.Skip(2))); break;
 					case "gui": GUILayout.Press(rest); break;
 					case "menu": ContextMenu(words[1], string.Join(" ", words.Skip(2))); break;
+					case "set": SetField(words[1], words[2], string.Join(" ", words.Skip(3))); break;
 					case "mouse": Input.mousePosition = Point(words, 1); break;
 					case "down": Input.PressMouse(0); break;
 					case "up": Input.ReleaseMouse(0); break;
@@ -91,11 +92,19 @@ namespace Host
 		/// <summary>Runs an asset's [ContextMenu] item, as the Unity editor does.</summary>
 		static void ContextMenu(string asset, string item)
 		{
-			if (!Assets.All.TryGetValue(asset, out ScriptableObject a)) throw new ArgumentException("no asset " + asset + "; assets: " + string.Join(", ", Assets.All.Keys));
+			ScriptableObject a = Assets.Named(asset);
 			MethodInfo mi = a.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 				.FirstOrDefault(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item) ?? throw new ArgumentException("no menu item " + item);
 			try { mi.Invoke(a, null); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		}
+
+		/// <summary>Sets an asset's field, as typed into the Unity inspector.</summary>
+		static void SetField(string asset, string field, string value)
+		{
+			ScriptableObject a = Assets.Named(asset);
+			Type type = a.Get(field)?.GetType() ?? typeof(string);
+			a.Set(field, Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>A board cell (`player X Y`, `enemy X Y`) or an object by name.</summary>
