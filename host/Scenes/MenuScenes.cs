@@ -93,7 +93,7 @@ namespace Host
 				GameObject cell = Ui("LeaderboardCell" + i, board);
 				cell.Add<Image>();
 				return cell.Add<LeaderboardCell>(("PlayerRank", Label("Rank", cell.transform)), ("PlayerIcon", Ui("Icon", cell.transform).Add<RawImage>()),
-					("PlayerName", Label("Name", cell.transform)), ("PlayerScore", Label("Points", cell.transform)),
+					("PlayerName", Label("Name", cell.transform).gameObject.Add<LocalisationGuiOnlyFont>().GetComponent<Text>()), ("PlayerScore", Label("Points", cell.transform)),
 					("MyPlayer", Sprite("my row")), ("NotMyPlayer", Sprite("other row")));
 			}).ToList()));
 
@@ -107,6 +107,7 @@ namespace Host
 			cookie.Add<BoxCollider>(("size", new Vector3(2f, 2f, 1f)));
 			GameObject crumbs = Go("Crumbs", cookie.transform, false);
 			cookie.Add<SquashAnimation>(("AppearChar", cookie.Add<AppearChar>(("Character", crumbs))));
+			Go("Wheel").At(0f, -4f, 0f).Add<RotationAnimation>(("_rotationSpeed", 30f));
 			var clouds = Go("Clouds").At(0f, 4f, 5f);
 			Go("Background").Add<ParalaxHandler>(("_pralaxElements", new System.Collections.Generic.List<ParalaxElement> { new ParalaxElement { name = "clouds", Object = clouds, paralaxPower = 0.3f } }));
 		}
@@ -118,6 +119,7 @@ namespace Host
 			Transform canvas = Canvas("Settings").transform;
 			LocalLabel("Title", canvas, "Settings_Title");
 			var menu = canvas.gameObject.AddComponent<SettingsMenu>();
+			UnityEventTools.AddPersistentListener((UnityEvent)canvas.gameObject.Add<Actions.OnEnableDo>(("_event", new UnityEvent())).Get("_event"), menu.PlayPressButtonSound);
 
 			Transform bot = Ui("BotLevel", canvas).transform;
 			LocalLabel("BotCaption", bot, "Settings_Bot");
