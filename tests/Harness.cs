@@ -46,6 +46,26 @@ namespace Game.Tests
 
 		protected string Screen() => ScreenPrinter.Print();
 
+		/// <summary>The loading screen, on to the main menu.</summary>
+		protected void StartToMenu()
+		{
+			Load(GameScenes.First);
+			Seconds(5f);
+		}
+
+		/// <summary>Steps frames until the condition holds; fails after the given game seconds.</summary>
+		protected void Until(Func<bool> condition, float seconds, string what)
+		{
+			for (int i = 0; i < seconds * 30f; i++)
+			{
+				if (condition()) return;
+				Frames(1);
+			}
+			Assert.Fail("timed out waiting for " + what + "\n" + Screen());
+		}
+
+		protected static bool Active(string name) => GameObject.Find(name) != null;
+
 		protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
 		protected static string[] Errors() { lock (Debug.Lines) return Debug.Lines.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")).ToArray(); }

@@ -1,0 +1,152 @@
+// Ship placement, the tutorial and the battle against the computer, played from the host's Game scene.
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class GameTests : Harness
+	{
+		static BattleController Player => Object.FindObjectsOfType<BattleController>().First(b => b.GetType() == typeof(BattleController));
+		static ShipKeeper Ship(string name) => GameObject.Find(name).GetComponent<ShipKeeper>();
+
+		void StartGame(bool tutorial = false)
+		{
+			if (!tutorial) PlayerPrefs.SetInt("NeedTotorial", 1);
+			StartToMenu();
+			Type("press PlayButton");
+			Seconds(2f);
+		}
+
+		/// <summary>A drag that lasts longer than a quick tap, which would rotate the ship.</summary>
+		void Drag(string ship, int x, int y)
+		{
+			Type("mouse " + ship);
+			Type("down");
+			Frames(2);
+			Thread.Sleep(150);
+			Type("mouse player " + x + " " + y);
+			Frames(2);
+			Type("up");
+			Frames(2);
+		}
+
+		void Shoot(IntVector2 cell)
+		{
+			Until(() => Player.State == BATTLE_CONTROLLER_STATE.PLAYER_SHOOT, 60f, "the player's turn");
+			Type("click enemy " + cell.x + " " + cell.y);
+		}
+
+		/// <summary>The computer's cells, with or without a ship, once its fleet is placed.</summary>
+		List<IntVector2> BotCells(bool withShip)
+		{
+			Until(() => Player.State == BATTLE_CONTROLLER_STATE.PLAYER_SHOOT, 60f, "the first turn");
+			return Find<AiBot>().m_PlayerBoard.Board.Where(c => (c.ship != null) == withShip).Select(c => c.position).ToList();
+		}
+
+		[Fact]
+		public void ShipsAreDraggedOntoTheBoardAndBadDropsHandled()
+		{
+			StartGame();
+			Drag("Ship4", 3, 4);
+			Assert.True(Ship("Ship4").OnBoard);
+			string screen = Screen();
+			Assert.True(screen.Contains("4 ...#......"), screen);
+
+			Drag("Ship3a", 4, 5);
+			Assert.Equal(Player.m_PlayerBoard.Board.First(c => c.position.x == 4 && c.position.y == 5).cellKeeper, Ship("Ship3a").ship.startCell.cellKeeper);
+			Assert.False(Ship("Ship3a").OnBoard);
+			Assert.All(Ship("Ship4").ship.Cells, c => Assert.Same(Ship("Ship4").ship, c.cellKeeper.m_cell.ship));
+
+			Vector3 home = Ship("Ship3b").transform.position;
+			Type("mouse Ship3b");
+			Type("down");
+			Frames(2);
+			Thread.Sleep(150);
+			Input.mousePosition = new Vector3(5f, 5f, 0f);
+			Frames(2);
+			Type("up");
+			Frames(2);
+			Assert.Equal(home, Ship("Ship3b").transform.position);
+			Assert.False(Ship("Ship3b").OnBoard);
+			Assert.Empty(Errors());
+		}
+
+		[Fact]
+		public void AutoPlaceFillsTheBoardWithTenShipsThatDoNotTouch()
+		{
+			StartGame();
+			Assert.False(Active("StartButton"));
+			Type("press AutoPlaceButton");
+			Frames(5);
+			Cell[] board = Player.m_PlayerBoard.Board;
+			Assert.Equal(20, board.Count(c => c.ship != null));
+			Assert.All(board.Where(c => c.ship != null), c => Assert.All(c.BorderCell.Where(b => b?.ship != null), b => Assert.Same(c.ship, b.ship)));
+			Assert.True(Active("StartButton"));
+		}
+
+		[Fact]
+		public void TutorialTeachesTheFirstGameOnly()
+		{
+			StartGame(tutorial: true);
+			Assert.Contains("[AutoPlaceButton] (disabled)", Screen());
+			Seconds(1.5f);
+			Drag("Ship4", 3, 4);
+			Seconds(1f);
+			Type("press RotateButton");
+			Seconds(1f);
+			Type("press AutoPlaceButton");
+			Seconds(1.5f);
+			Type("press StartButton");
+			Seconds(1f);
+			Assert.Equal(1, PlayerPrefs.GetInt("NeedTotorial"));
+			Until(() => Player.State == BATTLE_CONTROLLER_STATE.PLAYER_SHOOT, 20f, "the first shot");
+			Assert.Empty(Errors());
+
+			Type("press PauseButton");
+			Type("press PauseExitButton");
+			Seconds(2f);
+			Type("press PlayButton");
+			Seconds(2f);
+			Assert.Contains("[AutoPlaceButton] Auto", Screen());
+		}
+
+		[Fact]
+		public void AWonGameShowsTheWinPanelAndRematchStartsAgain()
+		{
+			StartGame();
+			Type("press AutoPlaceButton");
+			Type("press StartButton");
+			foreach (IntVector2 cell in BotCells(withShip: true)) Shoot(cell);
+			Until(() => Active("WinPanel"), 60f, "the win panel");
+			Assert.Contains("ships sunk: 10 of 10", Screen());
+			Until(() => Active("RematchButton"), 20f, "the rematch button");
+			Type("press RematchButton");
+			Seconds(2f);
+			Assert.True(Active("AutoPlaceButton"));
+			Assert.False(Active("WinPanel"));
+			Assert.Empty(Errors());
+		}
+
+		[Fact]
+		public void AGameOfMissesIsLostToTheComputer()
+		{
+			StartGame();
+			Time.timeScale = 4f;
+			Type("press AutoPlaceButton");
+			Type("press StartButton");
+			var misses = new Queue<IntVector2>(BotCells(withShip: false));
+			while (!Active("LosePanel"))
+			{
+				Until(() => Player.State == BATTLE_CONTROLLER_STATE.PLAYER_SHOOT || Active("LosePanel"), 200f, "a turn or the loss");
+				if (!Active("LosePanel")) Shoot(misses.Dequeue());
+			}
+			Assert.Equal(20, Player.m_PlayerBoard.Board.Count(c => c.ship != null && c.state == Cell.CELL_STATE.HIT));
+			Time.timeScale = 1f;
+			Assert.Empty(Errors());
+		}
+	}
+}
