@@ -123,6 +123,7 @@ namespace Game.Tests
 			foreach (IntVector2 cell in BotCells(withShip: true)) Shoot(cell);
 			Until(() => Active("WinPanel"), 60f, "the win panel");
 			Assert.Contains("ships sunk: 10 of 10", Screen());
+			Assert.All(Player.m_PlayerBoard.Board, c => Assert.Equal(Cell.CELL_STATE.EMPTY, c.state));
 			Until(() => Active("RematchButton"), 20f, "the rematch button");
 			Type("press RematchButton");
 			Seconds(2f);
@@ -132,19 +133,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AGameOfMissesIsLostToTheComputer()
+		public void AGameOfMissesIsLostToAComputerThatShootsEachCellOnce()
 		{
 			StartGame();
 			Time.timeScale = 4f;
 			Type("press AutoPlaceButton");
 			Type("press StartButton");
 			var misses = new Queue<IntVector2>(BotCells(withShip: false));
+			var shots = new HashSet<int>();
+			int last = -1;
+			Assets.PlayerBattle.OnEnemyShoot += id =>
+			{
+				// The bot shoots each cell once; a shot sent again while its answer is pending is the same message.
+				if (id == last) return;
+				last = id;
+				Assert.True(shots.Add(id));
+			};
 			while (!Active("LosePanel"))
 			{
 				Until(() => Player.State == BATTLE_CONTROLLER_STATE.PLAYER_SHOOT || Active("LosePanel"), 200f, "a turn or the loss");
 				if (!Active("LosePanel")) Shoot(misses.Dequeue());
 			}
 			Assert.Equal(20, Player.m_PlayerBoard.Board.Count(c => c.ship != null && c.state == Cell.CELL_STATE.HIT));
+			Assert.True(shots.Count >= 20);
 			Time.timeScale = 1f;
 			Assert.Empty(Errors());
 		}
