@@ -20,8 +20,5 @@ namespace Host
 			SceneManager.RegisterScene(SceneConstsName.AchievememntTest, BuildTestAchv);
 			SceneManager.RegisterScene(SceneConstsName.GoToNetworkScene, BuildGoToNetworkScene);
 		}
-
-		static void BuildNetworkLobby() { }
-		static void BuildGoToNetworkScene() { }
 	}
 }

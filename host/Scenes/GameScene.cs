@@ -56,8 +56,9 @@ namespace Host
 			var eyes = Ui("Eyes", go.transform).Add<SkeletonGraphic>(("skeletonDataAsset", Assets.EyesData));
 			TextMesh timer = Go("Timer", Go("TimerHolder", go.transform).transform).Add<TextMesh>();
 			Transform waiting = mine ? null : Ui(name + "Waiting", go.transform).Add<Image>().transform;
+			// the enemy shows UserInfo.EnemySkinID: the skin the lobby got from the other player, or StartMenu's pick against the computer
 			return go.Add<AvatarHandler>(("_gameSettings", Assets.GameSettings), ("_gameSettingsSystem", Assets.GameSettings), ("_eyes", eyes),
-				("_text", timer), ("_animationConfig", Assets.AnimationConfig), ("_isMyAvatar", mine), ("_RandomAvatar", !mine), ("_waitingExtra", waiting));
+				("_text", timer), ("_animationConfig", Assets.AnimationConfig), ("_isMyAvatar", mine), ("_RandomAvatar", false), ("_waitingExtra", waiting));
 		}
 
 		static GameBoard Board(string name, float x, float y, BoardSystem system, GameObject cell)
@@ -151,6 +152,7 @@ namespace Host
 			Button autoPlace = PlaceButton("AutoPlaceButton", "Game_AutoPlace", -300f, placer.AutoPlace);
 			Button rotate = PlaceButton("RotateButton", "Game_Rotate", 0f, placer.RotateShipCmd);
 			Button start = PlaceButton("StartButton", "Game_Start", 300f, placer.FinishWork, true);
+			UnityEventTools.AddPersistentListener(start.onClick, placer.ExitIfDisconnected);
 			TextMesh placeTimer = Go("Timer", Ui("PlaceTimer", placement.transform).transform).Add<TextMesh>();
 			placer.Set("m_shipNotifier", ships).Set("_lobbySystemNotifier", Assets.Lobby).Set("m_boardSystem", Assets.PlayerBoard).Set("m_battleSystem", me)
 				.Set("m_gameSettings", settings).Set("m_finishButton", start).Set("m_ShipStartPos", shipStart).Set("m_timer", placeTimer)

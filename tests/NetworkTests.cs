@@ -1,0 +1,207 @@
+// The rules the network game rests on, through the game's own classes: the int[] wire encoding, the move-timer hand-over, the lobby's timers.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Host;
+using Unity;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+using Debug = UnityEngine.Debug;
+
+namespace Game.Tests
+{
+	/// <summary>A host process run from the built Host.dll, fed typed commands, its output kept.</summary>
+	sealed class HostProcess : IDisposable
+	{
+		readonly Process m_process;
+		readonly StringBuilder m_output = new StringBuilder();
+		readonly string m_prefs = Path.Combine(Path.GetTempPath(), "battleship-net-" + Guid.NewGuid().ToString("N"));
+
+		public HostProcess(string player, int port, float timeScale)
+		{
+			var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
+			{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+			info.Environment["BATTLESHIP_PREFS_DIR"] = m_prefs;
+			info.Environment["BATTLESHIP_PLAYER_NAME"] = player;
+			info.Environment["BATTLESHIP_NET_ADDRESS"] = "127.0.0.1";
+			info.Environment["BATTLESHIP_NET_PORT"] = port.ToString();
+			info.Environment["BATTLESHIP_TIME_SCALE"] = timeScale.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			m_process = Process.Start(info);
+			m_process.OutputDataReceived += (_, e) => { lock (m_output) m_output.AppendLine(e.Data); };
+			m_process.BeginOutputReadLine();
+		}
+
+		public void Type(params string[] lines) { foreach (string l in lines) m_process.StandardInput.WriteLine(l); }
+
+		string Output(int from) { lock (m_output) return m_output.ToString(from, m_output.Length - from); }
+		int Length { get { lock (m_output) return m_output.Length; } }
+
+		/// <summary>Prints each screen five times a second until what each process prints after this call holds its text; returns those screens.</summary>
+		public static string[] Until(float seconds, params (HostProcess p, string text)[] waits)
+		{
+			int[] from = waits.Select(w => w.p.Length).ToArray();
+			var seen = new string[waits.Length];
+			for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds; Thread.Sleep(200))
+			{
+				for (int i = 0; i < waits.Length; i++)
+				{
+					if (seen[i] != null) continue;
+					waits[i].p.Type("print");
+					string output = waits[i].p.Output(from[i]);
+					int at = output.IndexOf(waits[i].text, StringComparison.Ordinal);
+					if (at >= 0) seen[i] = output.Substring(Math.Max(0, output.LastIndexOf("== scenes", at, StringComparison.Ordinal)));
+				}
+				if (seen.All(x => x != null)) return seen;
+			}
+			int missing = Array.IndexOf(seen, null);
+			string last = waits[missing].p.Output(from[missing]);
+			throw new TimeoutException("no \"" + waits[missing].text + "\" within " + seconds + " s; last output:\n" + last.Substring(Math.Max(0, last.Length - 3000)));
+		}
+
+		public string Until(string text, float seconds) => Until(seconds, (this, text))[0];
+
+		/// <summary>The cells of a board ('#' ships) in the screen given, as "x y".</summary>
+		public static List<string> Ships(string screen, string board = "your board:")
+		{
+			string[] rows = screen.Substring(screen.IndexOf(board, StringComparison.Ordinal)).Split('\n').Skip(1).Take(10).ToArray();
+			return Enumerable.Range(0, 100).Where(i => rows[i / 10][2 + i % 10] == '#').Select(i => i % 10 + " " + (9 - i / 10)).ToList();
+		}
+
+		public void Dispose()
+		{
+			try { Type("quit"); } catch (IOException) { }
+			if (!m_process.WaitForExit(5000)) m_process.Kill(true);
+			if (Directory.Exists(m_prefs)) Directory.Delete(m_prefs, true);
+		}
+	}
+
+	public class NetworkTests : Harness
+	{
+		/// <summary>Alice hosts, Bob joins; Bob leaves his ships to the placement timer, then Alice sinks them all.</summary>
+		[Fact]
+		public void TwoHostProcessesPlayANetworkGameToItsEnd()
+		{
+			using var alice = new HostProcess("Alice", 7793, 10f);
+			using var bob = new HostProcess("Bob", 7793, 10f);
+			foreach (HostProcess p in new[] { alice, bob })
+			{
+				p.Until("[NetworkButton]", 20f);
+				p.Type("press NetworkButton");
+				p.Until("[QuickPlayButton]", 10f);
+			}
+			alice.Type("press QuickPlayButton");
+			alice.Until("Waiting for the other player", 10f);
+			bob.Type("press QuickPlayButton");
+			string[] lobby = HostProcess.Until(10f, (alice, "EnemyName: Bob"), (bob, "EnemyName: Alice"));
+			Assert.Contains("PlayerName: Alice", lobby[0]);
+			Assert.Contains("PlayerName: Bob", lobby[1]);
+			alice.Until("[AutoPlaceButton]", 15f);
+			alice.Type("press AutoPlaceButton", "wait 0.3", "press StartButton");
+
+			List<string> ships = HostProcess.Ships(bob.Until("enemy board:", 20f));
+			Assert.Equal(20, ships.Count);
+			string won = null;
+			for (int pass = 0; pass < 3 && won == null; pass++)
+			{
+				foreach (string cell in ships) alice.Type("click enemy " + cell, "wait 0.6");
+				try { won = alice.Until("You win!", 15f); }
+				catch (TimeoutException) when (pass < 2) { }
+			}
+			Assert.Contains("ships sunk: 10 of 10", won);
+			string lost = bob.Until("You lose", 15f);
+			Assert.Contains("ships sunk: 10 of 10", lost.Substring(lost.IndexOf("your board:", StringComparison.Ordinal)));
+		}
+
+		[Fact]
+		public void IntArraysRoundTripWithNullAsEmptyAndNegativesIntact()
+		{
+			int[][] arrays = { null, new int[0], new[] { -1, int.MinValue, 0, 240, 241, 2288, 67824, int.MaxValue } };
+			var w = new NetworkWriter();
+			foreach (int[] a in arrays) { GeneratedNetworkCode._WriteArrayInt32_None(w, a); w.Write(7); }
+			var r = new NetworkReader(w);
+			foreach (int[] a in arrays)
+			{
+				Assert.Equal(a ?? new int[0], GeneratedNetworkCode._ReadArrayInt32_None(r));
+				Assert.Equal(7, r.ReadInt32());
+			}
+			var other = new NetworkWriter();
+			GeneratedNetworkCode.mu(other, arrays[2]);
+			GeneratedNetworkCode._WriteArrayInt32_None(w = new NetworkWriter(), arrays[2]);
+			Assert.Equal(w.ToArray(), other.ToArray());
+		}
+
+		[Fact]
+		public void MoveTimerGoesToOneSideAtATimeAndStopsWhenTheConnectionIsLost()
+		{
+			var me = Build.Asset<BattleSystemNotofier>("me");
+			var enemy = Build.Asset<BattleSystemNotofier>("enemy");
+			Assets.GameSettings.LocalGame = false;
+			GameObject go = Build.Go("NetworkGameManager", null, false);
+			NetworkPlayer local = Build.Go("Local").Add<NetworkPlayer>(), remote = Build.Go("Remote").Add<NetworkPlayer>();
+			go.Add<NetworkGameManager>(("m_localPlayer", me), ("m_enemyPlayer", enemy), ("m_gameSettings", Assets.GameSettings),
+				("m_lobbyNotifier", Assets.Lobby), ("m_localNetPlayer", local), ("m_EnemyNetPlayer", remote));
+			go.SetActive(true);
+
+			me.PlayerMoveTimerStart(true, 15f);
+			Assert.Equal((15f, true, false), (local.m_moveTimer, local.m_waitPlayerMove, remote.m_waitPlayerMove));
+			enemy.PlayerMoveTimerStart(true, 10f);
+			Assert.Equal((10f, true, false), (remote.m_moveTimer, remote.m_waitPlayerMove, local.m_waitPlayerMove));
+			enemy.PlayerMoveTimerStart(false, 3f);
+			Assert.Equal((10f, false), (remote.m_moveTimer, remote.m_waitPlayerMove));
+			me.EnemyTurn();
+			Assert.Equal((Assets.GameSettings.NetworkMoveTime, true), (remote.m_moveTimer, remote.m_waitPlayerMove));
+			me.PlayerTurn();
+			Assert.False(remote.m_waitPlayerMove);
+
+			me.PlayerMoveTimerStart(true, 15f);
+			enemy.PlayerMoveTimerStart(true, 15f);
+			Assets.Lobby.OnConnectionLost();
+			Assert.False(local.m_waitPlayerMove || remote.m_waitPlayerMove);
+			Assert.True(me.PlayerLost);
+		}
+
+		static string WaitTimer => GameObject.Find("WaitTimer").GetComponent<Text>().text;
+
+		[Fact]
+		public void LobbyWaitCountsUpToTheTimeOutAndThePrematchCountdownDownToZero()
+		{
+			Localisation.LocalisationConfig.Instance = Assets.Localisation;
+			Load("NetworkLobby");
+			LobbySystemNotofier lobby = Assets.Lobby;
+			Assets.GameSettings.MaxTimerConnectionWait = 3f;
+			lobby.OnCreateMatchWait(true);
+			Seconds(2f);
+			Assert.Equal("2", WaitTimer);
+			lobby.OnJoinMatchWait(true);
+			Seconds(0.5f);
+			Assert.Equal("2", WaitTimer);
+			Seconds(1f);
+			Assert.Contains("ErrorPanel:", Screen());
+			Assert.Null(GameObject.Find("WaitPanel"));
+
+			lobby.OnPlayerJoitWait(true);
+			lobby.OnEnemyNameSet("Bob");
+			Seconds(0.1f);
+			Assert.Equal("5", WaitTimer);
+			lobby.OnEnemySkin(2);
+			lobby.OnStartGameWait(true);
+			Seconds(2f);
+			Assert.Equal("3", WaitTimer);
+			Assert.Contains("EnemyName: Bob", Screen());
+			Seconds(5f);
+			Assert.Equal("0", WaitTimer);
+			Assert.DoesNotContain("ErrorPanel:", Screen());
+
+			Assets.GameSettings.RevengeRestart = true;
+			lobby.OnCreateMatchWait(true);
+			Seconds(1.5f);
+			Assert.Equal("0", WaitTimer);
+		}
+	}
+}
