@@ -17,7 +17,7 @@ namespace Host
 			sb.AppendLine("== scenes: " + string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name))
 				+ " (active: " + SceneManager.GetActiveScene().name + ")");
 			foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null))
-				PrintUi(canvas.transform, 0, sb);
+				PrintUi(canvas.transform, 0, Vector2.zero, sb);
 			foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>().Where(t => t.text.Length > 0))
 				sb.AppendLine(t.name + ": " + t.text);
 			foreach (string l in GUILayout.Drawn) sb.AppendLine("gui: " + l);
@@ -30,13 +30,16 @@ namespace Host
 			return sb.ToString();
 		}
 
-		/// <summary>One line a control or text, indented under its panel; inactive objects are not seen.</summary>
-		static void PrintUi(Transform t, int depth, StringBuilder sb)
+		/// <summary>One line a control or text, indented under its panel; what is inactive, shrunk to nothing,
+		/// faded out or moved off the screen is not seen.</summary>
+		static void PrintUi(Transform t, int depth, Vector2 offset, StringBuilder sb)
 		{
-			if (!t.gameObject.activeInHierarchy) return;
+			if (t is RectTransform r && t.GetComponent<Canvas>() == null) offset += r.anchoredPosition;
+			if (!t.gameObject.activeInHierarchy || t.localScale.x == 0f || t.GetComponent<CanvasGroup>()?.alpha == 0f
+				|| Mathf.Abs(offset.x) > UnityEngine.Screen.width / 2f + 50f || Mathf.Abs(offset.y) > UnityEngine.Screen.height / 2f + 50f) return;
 			string line = Describe(t.gameObject);
 			if (line != null) sb.Append(' ', depth * 2).AppendLine(line);
-			foreach (Transform child in t) PrintUi(child, line != null ? depth + 1 : depth, sb);
+			foreach (Transform child in t) PrintUi(child, line != null ? depth + 1 : depth, offset, sb);
 		}
 
 		static string Describe(GameObject go)

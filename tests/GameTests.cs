@@ -125,6 +125,8 @@ namespace Game.Tests
 			Assert.Contains("ships sunk: 10 of 10", Screen());
 			Assert.All(Player.m_PlayerBoard.Board, c => Assert.Equal(Cell.CELL_STATE.EMPTY, c.state));
 			Until(() => Active("RematchButton"), 20f, "the rematch button");
+			Until(() => System.Text.RegularExpressions.Regex.IsMatch(Screen(), "TotalPoints: [1-9]"), 20f, "the points counted");
+			Assert.Matches("HitsPoints: [1-9]", Screen());
 			Type("press RematchButton");
 			Seconds(2f);
 			Assert.True(Active("AutoPlaceButton"));
