@@ -65,7 +65,8 @@ namespace Host
 				("OnIdleCursor", new Texture2D(32, 32) { name = "cursor idle" }), ("_userStatsDataSteam", Assets.StatsSteam),
 				("_userStatsDataMobile", Assets.StatsMobile), ("CanvasGroup", canvas.gameObject.Add<CanvasGroup>()),
 				("LoadingObjects", Enumerable.Range(1, 3).Select(i => Ui("LoadingIcon" + i, canvas, false)).ToArray()),
-				("Profile", Asset<PostProcessingProfile>("PostProcessingProfile")));
+				("Profile", Asset<PostProcessingProfile>("PostProcessingProfile")),
+				("_invitation", Engine.BuildAsset(() => Go("SteamInvitation").Add<SteamInvitationHandler>(("m_gameSettings", Assets.GameSettings), ("m_lobbyNotifier", Assets.Lobby)))));
 		}
 
 		static void BuildMainMenu()
