@@ -14,28 +14,18 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		[SerializeField] AudioClip m_Clip;
-		[SerializeField] float m_Volume = 1f, m_Pitch = 1f;
-		[SerializeField] bool m_Loop, m_Mute, m_PlayOnAwake = true;
+		[SerializeField] bool m_Loop, m_PlayOnAwake = true;
 		[SerializeField] Audio.AudioMixerGroup m_Output;
 		float m_startedAt = -1f;
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get { return m_Output; } set { m_Output = value; } }
 		public float time => isPlaying ? Time.time - m_startedAt : 0f;
-		public bool isPlaying => m_startedAt >= 0f && m_Clip != null && isActiveAndEnabled && (m_Loop || Time.time - m_startedAt < m_Clip.length / Mathf.Max(0.01f, Mathf.Abs(m_Pitch)));
+		public bool isPlaying => m_startedAt >= 0f && m_Clip != null && isActiveAndEnabled && (m_Loop || Time.time - m_startedAt < m_Clip.length);
 		public void Play() { if (m_Clip != null) m_startedAt = Time.time; }
-		public void PlayDelayed(float delay) { if (m_Clip != null) m_startedAt = Time.time + delay; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volume) { }
 		public void Stop() { m_startedAt = -1f; }
-		public void Pause() { m_startedAt = -1f; }
 	}
-
-	public class AudioListener : Behaviour { public static float volume { get; set; } = 1f; }
 }
 
 namespace UnityEngine.Audio

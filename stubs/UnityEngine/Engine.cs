@@ -123,10 +123,8 @@ namespace UnityEngine
 		// ---- frame loop ----
 		public static void Step(float deltaTime)
 		{
-			Time.unscaledDeltaTime = deltaTime;
 			Time.deltaTime = Math.Min(deltaTime, Time.maximumDeltaTime) * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.unscaledTime += deltaTime;
 			Time.frameCount++;
 			Run(() => PreUpdate?.Invoke());
 			SceneManager.ProcessQueue();
@@ -149,7 +147,7 @@ namespace UnityEngine
 			foreach (InvokeEntry inv in s_invokes.ToArray())
 			{
 				if (!s_invokes.Contains(inv) || Time.time < inv.time) continue;
-				if (inv.repeat > 0f) inv.time += inv.repeat; else s_invokes.Remove(inv);
+				s_invokes.Remove(inv);
 				if (!inv.owner.m_destroyed) SendMessage(inv.owner, inv.method);
 			}
 			StepCoroutines(false);
@@ -195,8 +193,7 @@ namespace UnityEngine
 				bool ready = w == null || w is WaitForEndOfFrame
 					|| (w is WaitForSeconds ws && Time.time >= co.resumeTime)
 					|| (w is Coroutine other && other.done)
-					|| (w is AsyncOperation op && op.isDone)
-					|| (w is CustomYieldInstruction cy && !cy.keepWaiting);
+					|| (w is AsyncOperation op && op.isDone);
 				if (ready) Advance(co);
 			}
 		}
@@ -226,10 +223,10 @@ namespace UnityEngine
 		}
 
 		// ---- Invoke ----
-		internal sealed class InvokeEntry { public MonoBehaviour owner; public string method; public float time, repeat; }
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+		internal sealed class InvokeEntry { public MonoBehaviour owner; public string method; public float time; }
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
 		{
-			s_invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
+			s_invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay });
 		}
 		internal static void CancelInvoke(MonoBehaviour owner, string method) => s_invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
 		internal static bool IsInvoking(MonoBehaviour owner, string method) => s_invokes.Any(i => i.owner == owner && (method == null || i.method == method));
@@ -394,18 +391,11 @@ namespace UnityEngine
 			Active = null;
 			s_coroutines.Clear(); s_invokes.Clear(); s_destroy.Clear(); s_frameActions.Clear(); s_behaviours.Clear();
 			SceneManager.ResetQueue();
-			Time.time = 0f; Time.unscaledTime = 0f; Time.timeScale = 1f;
+			Time.time = 0f; Time.timeScale = 1f;
 		}
 	}
 
 	public class YieldInstruction { }
-	public class CustomYieldInstruction : IEnumerator
-	{
-		public virtual bool keepWaiting => false;
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public void Reset() { }
-	}
 	public sealed class WaitForSeconds : YieldInstruction { public readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class Coroutine : YieldInstruction
@@ -440,16 +430,13 @@ namespace UnityEngine
 			}
 			return Engine.StartCoroutine(this, routine);
 		}
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Engine.SendMessage(this, methodName));
 		public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutines(this, c => c == routine); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.stack.Contains(routine)); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, _ => true); }
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, 0f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, Math.Max(repeatRate, 0.0001f)); }
+		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 		public bool IsInvoking() => Engine.IsInvoking(this, null);
 		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

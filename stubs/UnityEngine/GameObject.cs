@@ -86,11 +86,8 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string method) { foreach (var c in Alive.ToArray()) Engine.SendMessage(c, method); }
-
 		public static GameObject Find(string name) => Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.m_TagString == tag && g.activeInHierarchy);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.m_TagString == tag && g.activeInHierarchy).ToArray();
 
 		internal void MoveToScene(SceneData s)
 		{
@@ -128,8 +125,6 @@ namespace UnityEngine
 			return t;
 		}
 		public void SetAsLastSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Add(this); } }
-		public void SetAsFirstSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Insert(0, this); } }
-		public int GetSiblingIndex() => m_parent != null ? m_parent.m_children.IndexOf(this) : 0;
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -169,18 +164,14 @@ namespace UnityEngine
 			set { m_LocalPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
 		}
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 l = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
 			return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
 		}
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 right => rotation * Vector3.right;
-		public void Translate(Vector3 v) { Translate(v, Space.Self); }
-		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
 		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
@@ -189,13 +180,6 @@ namespace UnityEngine
 			Quaternion q = Quaternion.Euler(euler);
 			if (space == Space.Self) m_LocalRotation = m_LocalRotation * q;
 			else rotation = q * rotation;
-		}
-		public void LookAt(Vector3 target)
-		{
-			Vector3 f = (target - position).normalized;
-			if (f.sqrMagnitude < 1e-6f) return;
-			float yaw = Mathf.Atan2(f.x, f.z) * Mathf.Rad2Deg, pitch = -Mathf.Asin(f.y) * Mathf.Rad2Deg;
-			rotation = Quaternion.Euler(pitch, yaw, 0f);
 		}
 	}
 

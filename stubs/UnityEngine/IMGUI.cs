@@ -22,24 +22,16 @@ namespace UnityEngine
 			s_pressed.Clear();
 		}
 
-		public static bool Button(string text, params GUILayoutOption[] options)
+		public static bool Button(string text)
 		{
 			s_lines.Add("[" + text + "]");
 			return s_pressed.Contains(text);
 		}
-		public static void Label(string text, params GUILayoutOption[] options) { s_lines.Add(text); }
-		public static void Box(string text, params GUILayoutOption[] options) { s_lines.Add("| " + text + " |"); }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { Box(content.image != null ? content.image.name : ""); }
+		public static void Label(string text) { s_lines.Add(text); }
+		public static void Box(string text) { s_lines.Add("| " + text + " |"); }
+		public static void Box(GUIContent content) { Box(content.image != null ? content.image.name : ""); }
 		public static void BeginArea(Rect rect) { }
 		public static void EndArea() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
-		public static GUILayoutOption Width(float w) => new GUILayoutOption();
-		public static GUILayoutOption Height(float h) => new GUILayoutOption();
 	}
-
-	public sealed class GUILayoutOption { }
 	public class GUIContent { public Texture image; public GUIContent(Texture image) { this.image = image; } }
 }

@@ -12,9 +12,6 @@ namespace UnityEngine
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public Color backgroundColor { get; set; }
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 
 		public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
 
@@ -39,11 +36,6 @@ namespace UnityEngine
 			float nx = local.x / (half * aspect), ny = local.y / half;
 			return new Vector3((nx / 2f + 0.5f) * Screen.width, (ny / 2f + 0.5f) * Screen.height, local.z);
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 p)
-		{
-			Ray r = ScreenPointToRay(p);
-			return r.GetPoint(m_Orthographic ? p.z : p.z / Vector3.Dot(r.direction, transform.forward));
-		}
 	}
 
 	public struct RaycastHit
@@ -52,14 +44,6 @@ namespace UnityEngine
 		public Transform transform => collider?.transform;
 		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
-	}
-
-	public struct LayerMask
-	{
-		public int value;
-		public static implicit operator int(LayerMask m) => m.value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-		public static int NameToLayer(string name) => name == "Default" ? 0 : name == "UI" ? 5 : -1;
 	}
 
 	public static class Physics
@@ -85,7 +69,6 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isTrigger { get; set; }
 		internal virtual Vector3 LocalCenter => Vector3.zero;
 		internal virtual Vector3 LocalSize => Vector3.one;
 
@@ -144,7 +127,6 @@ namespace UnityEngine
 
 	public class Texture : Object { public int width { get; set; } public int height { get; set; } }
 	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
-	public class RenderTexture : Texture { }
 	public class Font : Object { }
 	public class Mesh : Object { }
 
@@ -166,7 +148,6 @@ namespace UnityEngine
 		Material() { }
 		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
-		public Texture mainTexture { get; set; }
 		public void SetFloat(string n, float v) { m_floats[n] = v; }
 		public void SetFloat(int id, float v) { m_floats[id.ToString()] = v; }
 		public float GetFloat(string n) => m_floats.TryGetValue(n, out float v) ? v : 0f;
@@ -175,10 +156,6 @@ namespace UnityEngine
 		public void SetColor(int id, Color c) { }
 		public void SetTexture(string n, Texture t) { }
 		public void SetTexture(int id, Texture t) { }
-		public void SetVector(int id, Vector4 v) { }
-		public void SetVector(string n, Vector4 v) { }
-		public void EnableKeyword(string k) { }
-		public void DisableKeyword(string k) { }
 	}
 
 	public sealed class MaterialPropertyBlock
@@ -196,8 +173,6 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_Enabled = true;
 		[SerializeField] Material m_Material;
-		[SerializeField] int m_SortingOrder;
-		[SerializeField] string m_SortingLayerName = "Default";
 		MaterialPropertyBlock m_block;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
@@ -207,9 +182,6 @@ namespace UnityEngine
 			get { if (m_Material == null) m_Material = new Material((Shader)null); return m_Material; }
 			set { m_Material = value; }
 		}
-		public Material[] sharedMaterials { get { return new[] { m_Material }; } set { m_Material = value.FirstOrDefault(); } }
-		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 		public void SetPropertyBlock(MaterialPropertyBlock block) { m_block = new MaterialPropertyBlock(); m_block.CopyFrom(block); }
 		public void GetPropertyBlock(MaterialPropertyBlock block) { if (m_block != null) block.CopyFrom(m_block); else block.Clear(); }
 	}
@@ -220,8 +192,6 @@ namespace UnityEngine
 		[SerializeField] Color m_Color = Color.white;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public class MeshRenderer : Renderer { }

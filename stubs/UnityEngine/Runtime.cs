@@ -10,9 +10,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static float unscaledTime { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -25,20 +23,18 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly bool[] s_held = new bool[3], s_down = new bool[3], s_up = new bool[3];
-		static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
 		public static bool GetMouseButton(int button) => s_held[button];
 		public static bool GetMouseButtonDown(int button) => s_down[button];
 		public static bool GetMouseButtonUp(int button) => s_up[button];
 		public static bool GetKey(KeyCode key) => s_keys.Contains(key);
-		public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
-		public static bool anyKeyDown => s_keysDown.Count > 0 || s_down.Any(d => d);
 		public static void PressMouse(int button) { s_held[button] = true; s_down[button] = true; }
 		public static void ReleaseMouse(int button) { s_held[button] = false; s_up[button] = true; }
-		public static void SetKey(KeyCode key, bool held) { if (held) { s_keys.Add(key); s_keysDown.Add(key); } else s_keys.Remove(key); }
+		public static void SetKey(KeyCode key, bool held) { if (held) s_keys.Add(key); else s_keys.Remove(key); }
 		internal static void EndFrame()
 		{
-			Array.Clear(s_down, 0, 3); Array.Clear(s_up, 0, 3); s_keysDown.Clear();
+			Array.Clear(s_down, 0, 3); Array.Clear(s_up, 0, 3);
 		}
 	}
 
@@ -59,14 +55,11 @@ namespace UnityEngine
 		}
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 		public static void LogException(Exception e) { Write(LogType.Exception, e); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
 	}
 
 	/// <summary>Kept in prefs.txt in the folder named by BATTLESHIP_PREFS_DIR (default ~/.battleship).</summary>
@@ -123,19 +116,11 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out string v) ? v : defaultValue;
 	}
 
-	public enum RuntimePlatform { LinuxPlayer = 13 }
-
 	public static class Application
 	{
 		public static event Action quitting;
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => false;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version => "1.0";
-		public static string persistentDataPath => Path.GetTempPath();
 		public static void Quit() { quitting?.Invoke(); }
 		public static void OpenURL(string url) { Console.WriteLine("[open url] " + url); }
 	}
@@ -151,7 +136,6 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
 		public static bool fullScreen { get; set; } = true;
-		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 		public static Resolution[] resolutions => new[] { (1280, 720), (1366, 768), (1600, 900), (1920, 1080) }
 			.Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
@@ -162,7 +146,6 @@ namespace UnityEngine
 	public static class Cursor
 	{
 		public static Texture2D texture { get; private set; }
-		public static bool visible { get; set; } = true;
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) { Cursor.texture = texture; }
 	}
 

@@ -8,10 +8,7 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress => isDone ? 1f : 0f;
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { isDone = true; completed?.Invoke(this); }
+		internal void Complete() { isDone = true; }
 	}
 }
 
@@ -61,7 +58,6 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetSceneAt(int index) => new Scene(Engine.Loaded[index]);
 
 		public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
-		public static void LoadScene(int index) { LoadScene(s_registered[index].name, LoadSceneMode.Single); }
 		public static void LoadScene(string name, LoadSceneMode mode) { LoadSceneAsync(name, mode); }
 		public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(name, LoadSceneMode.Single);
 		public static AsyncOperation LoadSceneAsync(int index) => LoadSceneAsync(s_registered[index].name, LoadSceneMode.Single);

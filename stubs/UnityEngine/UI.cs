@@ -101,7 +101,6 @@ namespace UnityEngine
 	public class Canvas : Behaviour
 	{
 		public static void ForceUpdateCanvases() { }
-		public int sortingOrder { get; set; }
 	}
 
 	public class CanvasGroup : Component
@@ -125,9 +124,7 @@ namespace UnityEngine.UI
 		[SerializeField] Material m_Material;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
-		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform => transform as RectTransform;
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = m_Color; c.a = alpha; m_Color = c; }
 	}
 	public class MaskableGraphic : Graphic { }
 
@@ -135,22 +132,16 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] string m_Text = "";
 		[SerializeField] Font m_Font;
-		[SerializeField] int m_FontSize = 14;
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public Font font { get { return m_Font; } set { m_Font = value; } }
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] float m_FillAmount = 1f;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-		public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-		public Type type { get; set; }
-		public void SetNativeSize() { }
 	}
 
 	public class RawImage : MaskableGraphic
@@ -184,7 +175,6 @@ namespace UnityEngine.UI
 
 	public class ToggleGroup : UIBehaviour
 	{
-		public bool allowSwitchOff { get; set; }
 		internal readonly List<Toggle> m_toggles = new List<Toggle>();
 		internal void NotifyOn(Toggle on) { foreach (Toggle t in m_toggles.ToArray()) if (t != on && t.isOn) t.isOn = false; }
 	}
@@ -210,7 +200,7 @@ namespace UnityEngine.UI
 			set
 			{
 				if (m_IsOn == value) return;
-				if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.m_toggles.Any(t => t != this && t.isOn)) return;
+				if (!value && m_Group != null && !m_Group.m_toggles.Any(t => t != this && t.isOn)) return;
 				m_IsOn = value;
 				if (value) m_Group?.NotifyOn(this);
 				m_OnValueChanged.Invoke(value);
@@ -224,20 +214,16 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; } }
-		public float normalizedValue => m_MaxValue == m_MinValue ? 0f : (m_Value - m_MinValue) / (m_MaxValue - m_MinValue);
 		public float value
 		{
 			get { return m_Value; }
 			set
 			{
 				float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-				if (m_WholeNumbers) v = Mathf.Round(v);
 				if (v == m_Value) return;
 				m_Value = v;
 				m_OnValueChanged.Invoke(v);
@@ -277,13 +263,10 @@ namespace UnityEngine.UI
 		}
 		public void AddOptions(List<string> options) { m_Options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
 		public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-		public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 		public void RefreshShownValue()
 		{
 			if (m_CaptionText != null) m_CaptionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : "";
 		}
 	}
 
-	public class ScrollRect : UIBehaviour { }
-	public class GraphicRaycaster : UIBehaviour { }
 }
