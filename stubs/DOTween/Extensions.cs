@@ -49,14 +49,14 @@ namespace DG.Tweening
 
 		public static TweenerCore<Vector3> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
 			=> Rotate(target, false, endValue, duration, mode);
-		public static TweenerCore<Vector3> DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-			=> Rotate(target, true, endValue, duration, mode);
+		public static TweenerCore<Vector3> DOLocalRotate(this Transform target, Vector3 endValue, float duration)
+			=> Rotate(target, true, endValue, duration, RotateMode.Fast);
 		static TweenerCore<Vector3> Rotate(Transform tr, bool local, Vector3 end, float duration, RotateMode mode)
 		{
 			var options = new QuaternionOptions { rotateMode = mode };
 			Quaternion start = Quaternion.identity;
 			return V3(tr, () => { start = local ? tr.localRotation : tr.rotation; return options.StartAngles(start, end); },
-				v => { Quaternion q = options.Rotation(start, v); if (local) tr.localRotation = q; else tr.rotation = q; }, end, duration);
+				v => { Quaternion q = options.Rotation(v); if (local) tr.localRotation = q; else tr.rotation = q; }, end, duration);
 		}
 
 		public static TweenerCore<Vector2> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
@@ -94,21 +94,15 @@ namespace DG.Tweening.Plugins.Options
 	{
 		public RotateMode rotateMode;
 
-		bool Adds => rotateMode == RotateMode.WorldAxisAdd || rotateMode == RotateMode.LocalAxisAdd;
-
 		// Fast: the current angles moved by whole turns to within 180 degrees of the end (the short way);
-		// FastBeyond360: the current angles as they are; the Add modes: zero (the end is a rotation added on).
+		// FastBeyond360: the current angles as they are.
 		internal Vector3 StartAngles(Quaternion current, Vector3 end)
 		{
-			if (Adds) return Vector3.zero;
 			Vector3 e = current.eulerAngles;
 			return rotateMode == RotateMode.Fast ? new Vector3(Near(e.x, end.x), Near(e.y, end.y), Near(e.z, end.z)) : e;
 		}
 
-		internal Quaternion Rotation(Quaternion start, Vector3 angles) =>
-			rotateMode == RotateMode.WorldAxisAdd ? Quaternion.Euler(angles) * start
-			: rotateMode == RotateMode.LocalAxisAdd ? start * Quaternion.Euler(angles)
-			: Quaternion.Euler(angles);
+		internal Quaternion Rotation(Vector3 angles) => Quaternion.Euler(angles);
 
 		static float Near(float from, float to)
 		{

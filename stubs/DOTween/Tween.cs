@@ -9,7 +9,7 @@ namespace DG.Tweening
 	public delegate void TweenCallback();
 	public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad, InOutQuad, OutExpo, OutBack }
 	public enum LoopType { Restart, Yoyo }
-	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+	public enum RotateMode { Fast, FastBeyond360 }
 
 	public abstract class Tween
 	{
@@ -60,8 +60,6 @@ namespace DG.Tweening
 
 		void Finish() { complete = true; onComplete?.Invoke(); DOTween.Kill(this); }
 	}
-
-	public abstract class Tweener : Tween { }
 
 	public sealed class Sequence : Tween
 	{
@@ -195,7 +193,7 @@ namespace DG.Tweening.Core
 	public delegate void DOSetter<in T>(T pNewValue);
 
 	// A tween of one value of type T, read through the getter when it starts and written through the setter each frame.
-	public sealed class TweenerCore<T> : Tweener
+	public sealed class TweenerCore<T> : Tween
 	{
 		readonly DOGetter<T> m_getter;
 		readonly DOSetter<T> m_setter;

@@ -8,24 +8,12 @@ namespace Google.GData.Client
     {
         public AtomTextConstruct() { }
 
-        public AtomTextConstruct(string text)
-        {
-            Text = text;
-        }
-
         public string Text { get; set; }
-
-        public override string ToString()
-        {
-            return Text;
-        }
     }
 
     /// <summary>A link of an entry: its relation, media type and address.</summary>
     public class AtomLink
     {
-        public AtomLink() { }
-
         public AtomLink(string rel, string type, string href)
         {
             Rel = rel;

@@ -12,7 +12,6 @@ namespace Google.GData.Client
         public string ClientSecret { get; set; }
         public string RedirectUri { get; set; } = "urn:ietf:wg:oauth:2.0:oob";
         public string Scope { get; set; }
-        public string State { get; set; }
         public string AccessType { get; set; } = "offline";
         public string ApprovalPrompt { get; set; } = "auto";
         public string ResponseType { get; set; } = "code";
@@ -27,8 +26,8 @@ namespace Google.GData.Client
     {
         /// <summary>
         /// The address of Google's consent page for these parameters: the authorisation endpoint with
-        /// the client id, redirect URI, scope, response type, access type, approval prompt and (when
-        /// set) state in its query string, each value URL-escaped.
+        /// the client id, redirect URI, scope, response type, access type and approval prompt in its
+        /// query string, each value URL-escaped.
         /// </summary>
         public static string CreateOAuth2AuthorizationUrl(OAuth2Parameters parameters)
         {
@@ -42,7 +41,6 @@ namespace Google.GData.Client
                 new KeyValuePair<string, string>("redirect_uri", parameters.RedirectUri),
                 new KeyValuePair<string, string>("response_type", parameters.ResponseType),
                 new KeyValuePair<string, string>("scope", parameters.Scope),
-                new KeyValuePair<string, string>("state", parameters.State),
             };
 
             var url = new StringBuilder(parameters.AuthUri);
@@ -77,18 +75,11 @@ namespace Google.GData.Client
     {
     }
 
-    /// <summary>A request factory that signs requests with OAuth 2 tokens; it only holds its values.</summary>
+    /// <summary>A request factory that signs requests with OAuth 2 tokens; here it keeps nothing.</summary>
     public class GOAuth2RequestFactory : IGDataRequestFactory
     {
         public GOAuth2RequestFactory(string service, string applicationName, OAuth2Parameters parameters)
         {
-            Service = service;
-            ApplicationName = applicationName;
-            Parameters = parameters;
         }
-
-        public string Service { get; }
-        public string ApplicationName { get; }
-        public OAuth2Parameters Parameters { get; set; }
     }
 }

@@ -85,10 +85,9 @@ namespace Google.GData.Spreadsheets
             get { return _elements; }
         }
 
-        /// <summary>One cell: its column's name and its value.</summary>
+        /// <summary>One cell: its value.</summary>
         public class Custom
         {
-            public string LocalName { get; set; }
             public string Value { get; set; }
         }
 

@@ -19,10 +19,7 @@ namespace Google.GData.Spreadsheets
 
         public SpreadsheetsService(string applicationName)
         {
-            ApplicationName = applicationName;
         }
-
-        public string ApplicationName { get; }
 
         public IGDataRequestFactory RequestFactory { get; set; }
 
@@ -65,7 +62,6 @@ namespace Google.GData.Spreadsheets
             var feed = new ListFeed();
             if (rows.Count == 0) return feed;
 
-            List<string> columns = rows[0];
             for (int r = 1; r < rows.Count; r++)
             {
                 List<string> cells = rows[r];
@@ -75,7 +71,6 @@ namespace Google.GData.Spreadsheets
                 {
                     entry.Elements.Add(new ListEntry.Custom
                     {
-                        LocalName = c < columns.Count ? columns[c] : string.Empty,
                         Value = cells[c]
                     });
                 }

@@ -6,8 +6,8 @@ using System.Reflection;
 
 namespace UnityEngine.Networking
 {
-	[AttributeUsage(AttributeTargets.Method)] public sealed class CommandAttribute : Attribute { public int channel; }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ClientRpcAttribute : Attribute { public int channel; }
+	[AttributeUsage(AttributeTargets.Method)] public sealed class CommandAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Method)] public sealed class ClientRpcAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Method)] public sealed class ClientCallbackAttribute : Attribute { }
 	/// <summary>A field the server sends to the clients whenever it changes there; hook names a method taking the new value, run on each client.</summary>
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SyncVarAttribute : Attribute { public string hook; }
@@ -21,9 +21,7 @@ namespace UnityEngine.Networking
 
 		public uint netId { get; private set; }
 		public bool isServer { get; internal set; }
-		public bool isClient { get; private set; }
 		public bool isLocalPlayer { get; private set; }
-		public bool hasAuthority => isLocalPlayer;
 		public NetworkConnection connectionToClient { get; internal set; }
 
 		internal NetworkBehaviour[] Behaviours => GetComponents<NetworkBehaviour>();
@@ -34,7 +32,6 @@ namespace UnityEngine.Networking
 			NetworkIdentity id = go.GetComponent<NetworkIdentity>() ?? go.AddComponent<NetworkIdentity>();
 			id.netId = netId;
 			id.prefabIndex = prefabIndex;
-			id.isClient = true;
 			id.isLocalPlayer = localPlayer;
 			spawned[netId] = id;
 			return id;
@@ -46,8 +43,6 @@ namespace UnityEngine.Networking
 			if (GetComponent<NetworkLobbyPlayer>() != null) DontDestroyOnLoad(gameObject);
 			foreach (NetworkBehaviour b in Behaviours)
 			{
-				Engine.Run(b.OnStartClient);
-				if (isLocalPlayer) Engine.Run(b.OnStartLocalPlayer);
 				if (b is NetworkLobbyPlayer lobbyPlayer) Engine.Run(lobbyPlayer.OnClientEnterLobby);
 			}
 		}
@@ -69,14 +64,9 @@ namespace UnityEngine.Networking
 
 		NetworkIdentity Identity => GetComponent<NetworkIdentity>();
 		public bool isServer => Identity != null && Identity.isServer;
-		public bool isClient => Identity != null && Identity.isClient;
 		public bool isLocalPlayer => Identity != null && Identity.isLocalPlayer;
-		public bool hasAuthority => isLocalPlayer;
 		public uint netId => Identity != null ? Identity.netId : 0;
 		public NetworkConnection connectionToClient => Identity?.connectionToClient;
-
-		public virtual void OnStartClient() { }
-		public virtual void OnStartLocalPlayer() { }
 
 		protected static void RegisterCommandDelegate(Type type, string cmdName, CmdDelegate func) { s_handlers[(type, true, cmdName)] = func; }
 		protected static void RegisterRpcDelegate(Type type, string rpcName, CmdDelegate func) { s_handlers[(type, false, rpcName)] = func; }

@@ -20,8 +20,6 @@ namespace UnityEngine.Networking
 		public GameObject playerPrefab;
 		public NetworkClient client;
 
-		public bool isNetworkActive => NetworkServer.active || NetworkClient.active;
-
 		static NetworkManager()
 		{
 			Engine.PreUpdate += () =>
@@ -63,11 +61,10 @@ namespace UnityEngine.Networking
 			NetworkClient.active = true;
 			OnStartHost();
 			OnServerConnect(client.connection);
-			OnClientConnect(client.connection);
 			return client;
 		}
 
-		/// <summary>Connects to networkAddress:networkPort; OnClientConnect or OnClientError follows in a later frame.</summary>
+		/// <summary>Connects to networkAddress:networkPort; OnClientError follows in a later frame if that fails.</summary>
 		public virtual NetworkClient StartClient()
 		{
 			Shutdown();
@@ -78,7 +75,6 @@ namespace UnityEngine.Networking
 
 		public void StopHost() { Shutdown(); }
 		public void StopClient() { Shutdown(); }
-		public void StopServer() { Shutdown(); }
 
 		/// <summary>Ends every connection (without callbacks) and destroys the spawned objects.</summary>
 		internal static void Shutdown()
@@ -108,7 +104,6 @@ namespace UnityEngine.Networking
 		/// <summary>A client has gone: its objects are already destroyed.</summary>
 		public virtual void OnServerDisconnect(NetworkConnection conn) { }
 		public virtual void OnServerSceneChanged(string sceneName) { }
-		public virtual void OnClientConnect(NetworkConnection conn) { }
 		/// <summary>The host has closed the connection or is gone; the client stops after this, if it has not stopped already.</summary>
 		public virtual void OnClientDisconnect(NetworkConnection conn) { }
 		/// <summary>The connection could not be made (refused, time-out, unknown host): the client has already stopped.</summary>

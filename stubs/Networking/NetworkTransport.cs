@@ -12,7 +12,7 @@ namespace UnityEngine.Networking
 {
 	internal enum MsgType : ushort { Scene = 1, Spawn, Destroy, Command, Rpc, SyncVar }
 
-	public enum NetworkError { Ok = 0, Timeout = 6, DNSFailure = 11 }
+	public enum NetworkError { Timeout = 6, DNSFailure = 11 }
 
 	/// <summary>A link to the other process; the host's own client has one without a socket.</summary>
 	public class NetworkConnection
@@ -217,7 +217,6 @@ namespace UnityEngine.Networking
 		/// <summary>True from the start of a client (the host's own included) until it stops.</summary>
 		public static bool active { get; internal set; }
 		public NetworkConnection connection { get; internal set; }
-		public bool isConnected => connection != null && connection.isConnected;
 
 		internal void Connect(string address, int port, float timeout)
 		{
@@ -252,7 +251,6 @@ namespace UnityEngine.Networking
 					return;
 				}
 				connection.isConnected = true;
-				manager?.OnClientConnect(connection);
 			}
 			bool open = connection.Receive();
 			if (!m_sceneLoading) Dispatch();

@@ -5,20 +5,18 @@ using UnityEngine;
 
 namespace Spine
 {
-	public class AtlasPage { public string name; public object rendererObject; }
+	public class AtlasPage { }
 
 	public class Attachment
 	{
 		public string Name { get; }
 		public Attachment(string name) { Name = name; }
-		public override string ToString() => Name;
 	}
 
 	public class Skin
 	{
 		public string Name { get; }
 		public Skin(string name) { Name = name; }
-		public override string ToString() => Name;
 	}
 
 	public class Animation
@@ -26,7 +24,6 @@ namespace Spine
 		public string Name { get; }
 		public float Duration { get; set; }
 		public Animation(string name, float duration) { Name = name; Duration = duration; }
-		public override string ToString() => Name;
 	}
 
 	public class BoneData
@@ -51,7 +48,6 @@ namespace Spine
 
 	public class SkeletonData
 	{
-		public string Name { get; set; }
 		public List<BoneData> Bones { get; } = new List<BoneData>();
 		public List<SlotData> Slots { get; } = new List<SlotData>();
 		public List<Skin> Skins { get; } = new List<Skin>();
@@ -84,7 +80,6 @@ namespace Spine
 		public void SetToSetupPose() { X = Data.X; Y = Data.Y; }
 		/// <summary>The bone's position in the world, seen through the skeleton's GameObject transform.</summary>
 		public Vector3 GetWorldPosition(Transform spineGameObjectTransform) => spineGameObjectTransform.TransformPoint(new Vector3(WorldX, WorldY));
-		public override string ToString() => Data.Name;
 	}
 
 	public class Slot
@@ -95,7 +90,6 @@ namespace Spine
 		public Attachment Attachment { get; set; }
 		public Slot(SlotData data, Bone bone) { Data = data; Bone = bone; }
 		public void SetToSetupPose() { Attachment = Data.AttachmentName == null ? null : Skeleton.GetAttachment(Data.Index, Data.AttachmentName); }
-		public override string ToString() => Data.Name;
 	}
 
 	public class Skeleton
@@ -146,19 +140,16 @@ namespace Spine
 	{
 		public Animation animation;
 		public Animation Animation => animation;
-		public int TrackIndex { get; internal set; }
 		public bool Loop { get; set; }
 		public float TrackTime { get; set; }
 		public float TimeScale { get; set; } = 1f;
 		/// <summary>Track time after which the entry is removed from its track (empty animations: their mix duration).</summary>
 		public float TrackEnd { get; set; } = float.MaxValue;
-		public float MixDuration { get; set; }
 		internal float trackLast = -1f, nextTrackLast = -1f;
 
 		public float AnimationEnd => animation.Duration;
 		/// <summary>True once the animation has played to its end at least once.</summary>
 		public bool IsComplete => TrackTime >= AnimationEnd;
-		public override string ToString() => animation == null ? "<none>" : animation.Name;
 	}
 
 	public class AnimationState
@@ -168,7 +159,6 @@ namespace Spine
 
 		readonly List<TrackEntry> tracks = new List<TrackEntry>();
 		public SkeletonData Data { get; }
-		public float TimeScale { get; set; } = 1f;
 		/// <summary>Raised each time a track's animation reaches its end (each loop when looping).</summary>
 		public event TrackEntryDelegate Complete;
 
@@ -187,13 +177,12 @@ namespace Spine
 		{
 			if (animation == null) throw new ArgumentNullException(nameof(animation), "animation cannot be null.");
 			while (tracks.Count <= trackIndex) tracks.Add(null);
-			return tracks[trackIndex] = new TrackEntry { animation = animation, Loop = loop, TrackIndex = trackIndex };
+			return tracks[trackIndex] = new TrackEntry { animation = animation, Loop = loop };
 		}
 
 		public TrackEntry SetEmptyAnimation(int trackIndex, float mixDuration)
 		{
 			TrackEntry entry = SetAnimation(trackIndex, EmptyAnimation, false);
-			entry.MixDuration = mixDuration;
 			entry.TrackEnd = mixDuration;
 			return entry;
 		}
@@ -205,11 +194,10 @@ namespace Spine
 
 		public void ClearTrack(int trackIndex) { if (trackIndex < tracks.Count) tracks[trackIndex] = null; }
 
-		/// <summary>Advances every track by delta * TimeScale * the entry's TimeScale, then raises Complete for
+		/// <summary>Advances every track by delta * the entry's TimeScale, then raises Complete for
 		/// each entry whose animation reached its end (as Spine does when the state is applied).</summary>
 		public void Update(float delta)
 		{
-			delta *= TimeScale;
 			var completed = new List<TrackEntry>();
 			for (int i = 0; i < tracks.Count; i++)
 			{
@@ -227,7 +215,5 @@ namespace Spine
 			}
 			foreach (TrackEntry e in completed) Complete?.Invoke(e);
 		}
-
-		public override string ToString() => string.Join(", ", tracks.ConvertAll(t => t?.ToString() ?? "<none>"));
 	}
 }

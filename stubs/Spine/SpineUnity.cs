@@ -12,20 +12,20 @@ namespace Spine.Unity
 	public class SkeletonDataAsset : ScriptableObject
 	{
 		[Serializable] public class BoneInfo { public string name, parent; public Vector2 position; }
-		[Serializable] public class SlotInfo { public string name, bone, attachment; public List<string> attachments = new List<string>(); }
+		[Serializable] public class SlotInfo { public string name, attachment; public List<string> attachments = new List<string>(); }
 		[Serializable] public class AnimationInfo { public string name; public float duration; }
 
 		/// <summary>Skin names ("default" is always there too).</summary>
 		public List<string> skins = new List<string>();
 		/// <summary>Bones, parents before children; the first is the root. Position is local to the parent.</summary>
 		public List<BoneInfo> bones = new List<BoneInfo>();
-		/// <summary>Slots: bone (null: root), set-up attachment (null: none), every attachment the slot can show.</summary>
+		/// <summary>Slots, on the root bone: set-up attachment (null: none), every attachment the slot can show.</summary>
 		public List<SlotInfo> slots = new List<SlotInfo>();
 		public List<AnimationInfo> animations = new List<AnimationInfo>();
 		[NonSerialized] SkeletonData skeletonData;
 
 		public SkeletonDataAsset AddSkins(params string[] names) { skins.AddRange(names); Clear(); return this; }
-		public SkeletonDataAsset AddBone(string name, Vector2 position, string parent = null) { bones.Add(new BoneInfo { name = name, position = position, parent = parent }); Clear(); return this; }
+		public SkeletonDataAsset AddBone(string name, Vector2 position, string parent) { bones.Add(new BoneInfo { name = name, position = position, parent = parent }); Clear(); return this; }
 		public SkeletonDataAsset AddSlot(string name, string setupAttachment, params string[] otherAttachments)
 		{
 			var slot = new SlotInfo { name = name, attachment = setupAttachment };
@@ -41,7 +41,7 @@ namespace Spine.Unity
 		public SkeletonData GetSkeletonData(bool quiet)
 		{
 			if (skeletonData != null) return skeletonData;
-			var data = new SkeletonData { Name = name };
+			var data = new SkeletonData();
 			data.DefaultSkin = new Skin("default");
 			data.Skins.Add(data.DefaultSkin);
 			foreach (string s in skins) if (data.FindSkin(s) == null) data.Skins.Add(new Skin(s));
@@ -53,7 +53,7 @@ namespace Spine.Unity
 			}
 			foreach (SlotInfo s in slots)
 			{
-				BoneData bone = s.bone == null ? data.Bones[0] : data.FindBone(s.bone) ?? throw new Exception("Slot bone not found: " + s.bone);
+				BoneData bone = data.Bones[0];
 				var slot = new SlotData { Index = data.Slots.Count, Name = s.name, BoneData = bone, AttachmentName = s.attachment };
 				foreach (string a in s.attachments) if (!slot.Attachments.Exists(x => x.Name == a)) slot.Attachments.Add(new Attachment(a));
 				if (s.attachment != null && !slot.Attachments.Exists(x => x.Name == s.attachment)) slot.Attachments.Add(new Attachment(s.attachment));
@@ -74,7 +74,6 @@ namespace Spine.Unity
 		[NonSerialized] public Skeleton skeleton;
 
 		public Skeleton Skeleton { get { Initialize(false); return skeleton; } }
-		public bool IsValid => valid;
 
 		public virtual void Awake() { Initialize(false); }
 
@@ -90,9 +89,6 @@ namespace Spine.Unity
 			if (!string.IsNullOrEmpty(initialSkinName) && !string.Equals(initialSkinName, "default", StringComparison.Ordinal))
 				skeleton.SetSkin(initialSkinName);
 		}
-
-		/// <summary>Drops the skeleton; the next access to Skeleton (or Initialize) builds a fresh one.</summary>
-		public virtual void Clear() { valid = false; skeleton = null; }
 	}
 
 	/// <summary>A SkeletonRenderer with an AnimationState that advances in Update while the component is enabled.</summary>
@@ -101,7 +97,6 @@ namespace Spine.Unity
 		[NonSerialized] public Spine.AnimationState state;
 		[SerializeField] protected string _animationName;
 		public bool loop;
-		public float timeScale = 1f;
 
 		public Spine.AnimationState AnimationState { get { Initialize(false); return state; } }
 
@@ -148,13 +143,11 @@ namespace Spine.Unity
 			}
 		}
 
-		public override void Clear() { base.Clear(); state = null; }
-
 		void Update() { Update(Time.deltaTime); }
 		public void Update(float deltaTime)
 		{
 			if (!valid) return;
-			state.Update(deltaTime * timeScale);
+			state.Update(deltaTime);
 		}
 	}
 
@@ -164,8 +157,6 @@ namespace Spine.Unity
 		public SkeletonDataAsset skeletonDataAsset;
 		public string initialSkinName = "default";
 		public string startingAnimation;
-		public bool startingLoop;
-		public float timeScale = 1f;
 		[NonSerialized] protected Skeleton skeleton;
 		[NonSerialized] protected Spine.AnimationState state;
 
@@ -186,7 +177,7 @@ namespace Spine.Unity
 			if (!string.IsNullOrEmpty(startingAnimation))
 			{
 				Animation animation = data.FindAnimation(startingAnimation);
-				if (animation != null) state.SetAnimation(0, animation, startingLoop);
+				if (animation != null) state.SetAnimation(0, animation, false);
 			}
 		}
 
@@ -197,7 +188,7 @@ namespace Spine.Unity
 		public void Update(float deltaTime)
 		{
 			if (!IsValid) return;
-			state.Update(deltaTime * timeScale);
+			state.Update(deltaTime);
 		}
 	}
 }

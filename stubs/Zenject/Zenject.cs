@@ -38,7 +38,6 @@ namespace Zenject
 			if (!found[0].HasInstance) throw new ZenjectException("Binding of '" + type.Name + "' has no instance (FromInstance was not called).");
 			return found[0].Instance;
 		}
-		public TContract Resolve<TContract>() => (TContract)Resolve(typeof(TContract));
 
 		/// <summary>Fills every [Inject] field and property of obj (private ones and private setters too, base classes included).</summary>
 		public void Inject(object obj)
