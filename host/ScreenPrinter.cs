@@ -31,12 +31,13 @@ namespace Host
 		}
 
 		/// <summary>One line a control or text, indented under its panel; what is inactive, shrunk to nothing,
-		/// faded out or moved off the screen is not seen.</summary>
+		/// faded out or moved off the screen is not seen. UI positions are in the 1920x1080 reference
+		/// resolution, which a canvas scales to the screen.</summary>
 		static void PrintUi(Transform t, int depth, Vector2 offset, StringBuilder sb)
 		{
 			if (t is RectTransform r && t.GetComponent<Canvas>() == null) offset += r.anchoredPosition;
 			if (!t.gameObject.activeInHierarchy || t.localScale.x == 0f || t.GetComponent<CanvasGroup>()?.alpha == 0f
-				|| Mathf.Abs(offset.x) > UnityEngine.Screen.width / 2f + 50f || Mathf.Abs(offset.y) > UnityEngine.Screen.height / 2f + 50f) return;
+				|| Mathf.Abs(offset.x) > 1010f || Mathf.Abs(offset.y) > 590f) return;
 			string line = Describe(t.gameObject);
 			if (line != null) sb.Append(' ', depth * 2).AppendLine(line);
 			foreach (Transform child in t) PrintUi(child, line != null ? depth + 1 : depth, offset, sb);

@@ -92,7 +92,8 @@ namespace Game.Tests
 		public void TutorialTeachesTheFirstGameOnly()
 		{
 			StartGame(tutorial: true);
-			Assert.Contains("[AutoPlaceButton] (disabled)", Screen());
+			string screen = Screen();
+			Assert.True(screen.Contains("[AutoPlaceButton] (disabled)"), screen);
 			Seconds(1.5f);
 			Drag("Ship4", 3, 4);
 			Seconds(1f);

@@ -392,6 +392,7 @@ namespace UnityEngine
 			s_coroutines.Clear(); s_invokes.Clear(); s_destroy.Clear(); s_frameActions.Clear(); s_behaviours.Clear();
 			SceneManager.ResetQueue();
 			Time.time = 0f; Time.timeScale = 1f;
+			Screen.Reset();
 		}
 	}
 

@@ -131,14 +131,21 @@ namespace UnityEngine
 		public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
 	}
 
+	/// <summary>As the Unity player does, the chosen resolution is kept in the prefs for the next start.</summary>
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1920;
-		public static int height { get; private set; } = 1080;
-		public static bool fullScreen { get; set; } = true;
+		const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", FullKey = "Screenmanager Fullscreen mode";
+		static int? s_width, s_height;
+		public static int width => s_width ?? (int)(s_width = PlayerPrefs.GetInt(WidthKey, 1920));
+		public static int height => s_height ?? (int)(s_height = PlayerPrefs.GetInt(HeightKey, 1080));
 		public static Resolution[] resolutions => new[] { (1280, 720), (1366, 768), (1600, 900), (1920, 1080) }
 			.Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static void SetResolution(int w, int h, bool full)
+		{
+			s_width = w; s_height = h;
+			PlayerPrefs.SetInt(WidthKey, w); PlayerPrefs.SetInt(HeightKey, h); PlayerPrefs.SetInt(FullKey, full ? 1 : 0);
+		}
+		internal static void Reset() { s_width = s_height = null; }
 	}
 
 	public enum CursorMode { Auto, ForceSoftware }
