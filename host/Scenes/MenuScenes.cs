@@ -120,7 +120,9 @@ namespace Host
 			Transform canvas = Canvas("Settings").transform;
 			LocalLabel("Title", canvas, "Settings_Title");
 			var menu = canvas.gameObject.AddComponent<SettingsMenu>();
-			UnityEventTools.AddPersistentListener((UnityEvent)canvas.gameObject.Add<Actions.OnEnableDo>(("_event", new UnityEvent())).Get("_event"), menu.PlayPressButtonSound);
+			var onOpen = new UnityEvent();
+			UnityEventTools.AddPersistentListener(onOpen, menu.PlayPressButtonSound);
+			canvas.gameObject.Add<Actions.OnEnableDo>(("_event", onOpen));
 
 			Transform bot = Ui("BotLevel", canvas).transform;
 			LocalLabel("BotCaption", bot, "Settings_Bot");
