@@ -27,6 +27,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ClickingTheSunSquashesAndSpinsIt()
+		{
+			StartToMenu();
+			Transform sun = GameObject.Find("Sun").transform;
+			Type("press Sun");
+			Seconds(0.1f);
+			Assert.True(sun.localScale.x < 0.99f, "scale " + sun.localScale.x);
+			Seconds(0.5f);
+			float angle = sun.rotation.eulerAngles.z;
+			Assert.True(angle > 1f && angle < 359f, "rotation " + angle);
+		}
+
+		[Fact]
 		public void SettingsAreKeptAfterARestart()
 		{
 			StartToMenu();

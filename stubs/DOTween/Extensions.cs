@@ -77,10 +77,10 @@ namespace DG.Tweening
 			=> new TweenerCore<Color>(target, () => target.color, v => target.color = v, endValue, duration,
 				(a, b, t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t));
 
-		// Kills the target's tweens (and the sequences holding them), completing them first when complete is true.
+		// Kills the target's running tweens (not those held by a sequence), completing them first when complete is true.
 		public static int DOKill(this Component target, bool complete = false)
 			=> DOTween.ForTarget(target, t => { if (complete) t.Complete(); DOTween.Kill(t); });
-		// Completes the target's tweens, running their OnComplete (and their nested tweens'). withCallbacks only
+		// Completes the target's running tweens (not those held by a sequence), running their OnComplete. withCallbacks only
 		// concerns DOTween's sequence callbacks (AppendCallback), which the game does not use.
 		public static int DOComplete(this Component target, bool withCallbacks = false)
 			=> DOTween.ForTarget(target, t => t.Complete());

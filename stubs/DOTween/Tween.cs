@@ -72,7 +72,7 @@ namespace DG.Tweening
 		internal Sequence Insert(float at, Tween t)
 		{
 			if (t == null || t.killed || t.parent != null || t == this) return this;
-			DOTween.Nest(this, t);
+			DOTween.Nest(t);
 			t.parent = this;
 			if (t.loops < 0) t.loops = 1;
 			at += t.delay;
@@ -108,7 +108,6 @@ namespace DG.Tweening
 			}
 		}
 
-		internal override void CollectTargets(List<object> into) { foreach (var item in m_items) item.tween.CollectTargets(into); }
 		internal override bool TargetDestroyed => m_items.Exists(i => i.tween.TargetDestroyed);
 	}
 
@@ -133,12 +132,12 @@ namespace DG.Tweening
 			Register(t, t, true);
 		}
 
-		// A tween put in a sequence is driven by it: the sequence takes its place in the active list and registry.
-		internal static void Nest(Sequence s, Tween t)
+		// A tween put in a sequence is driven by it alone: it leaves the active list and its target's registry.
+		// The sequence has no target of its own, so killing or completing a target never reaches it.
+		internal static void Nest(Tween t)
 		{
 			s_active.Remove(t);
 			Register(t, t, false);
-			Register(t, s, true);
 		}
 
 		internal static void Kill(Tween t)
@@ -164,7 +163,7 @@ namespace DG.Tweening
 			}
 		}
 
-		// Runs op on every playing tween (or the sequence holding it) that animates target; returns how many.
+		// Runs op on every playing tween of target that no sequence holds; returns how many.
 		internal static int ForTarget(object target, Action<Tween> op)
 		{
 			if (target == null || !s_byTarget.TryGetValue(target, out List<Tween> list)) return 0;
