@@ -84,7 +84,7 @@ namespace Game.Tests
 			Assert.Equal(3, Assets.Settings.BotAILevel);
 			Assert.False(Assets.Settings.NeedTotorial);
 			PlayerPrefs.SetInt("BotAILevel", 0);
-			PlayerPrefs.DeleteKey("NeedTotorial");
+			PlayerPrefs.SetInt("NeedTotorial", 0);
 			Assets.Settings.LoadSettings();
 			Assert.Equal(1, Assets.Settings.BotAILevel);
 			Assert.True(Assets.Settings.NeedTotorial);

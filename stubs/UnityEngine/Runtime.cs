@@ -44,14 +44,12 @@ namespace UnityEngine
 	{
 		/// <summary>Every line logged, for the host's screen and the tests.</summary>
 		public static readonly List<string> Lines = new List<string>();
-		public static event Action<LogType, string> Logged;
 		public static bool Echo = true;
 		static void Write(LogType type, object message)
 		{
 			string line = (type == LogType.Log ? "" : type + ": ") + (message ?? "Null");
 			lock (Lines) Lines.Add(line);
 			if (Echo) Console.WriteLine("[log] " + line);
-			Logged?.Invoke(type, line);
 		}
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
@@ -102,9 +100,6 @@ namespace UnityEngine
 			File.WriteAllLines(s_file, values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
 		}
 
-		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
 		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
@@ -119,7 +114,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static event Action quitting;
-		public static bool isPlaying => true;
 		public static int targetFrameRate { get; set; } = -1;
 		public static void Quit() { quitting?.Invoke(); }
 		public static void OpenURL(string url) { Console.WriteLine("[open url] " + url); }
