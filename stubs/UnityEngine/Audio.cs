@@ -21,7 +21,6 @@ namespace UnityEngine
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get { return m_Output; } set { m_Output = value; } }
-		public float time => isPlaying ? Time.time - m_startedAt : 0f;
 		public bool isPlaying => m_startedAt >= 0f && m_Clip != null && isActiveAndEnabled && (m_Loop || Time.time - m_startedAt < m_Clip.length);
 		public void Play() { if (m_Clip != null) m_startedAt = Time.time; }
 		public void Stop() { m_startedAt = -1f; }
@@ -34,7 +33,6 @@ namespace UnityEngine.Audio
 	{
 		readonly Dictionary<string, float> m_values = new Dictionary<string, float>();
 		public bool SetFloat(string name, float value) { m_values[name] = value; return true; }
-		public bool GetFloat(string name, out float value) => m_values.TryGetValue(name, out value);
 	}
 
 	public class AudioMixerGroup : Object

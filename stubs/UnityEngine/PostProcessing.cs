@@ -14,9 +14,7 @@ namespace UnityEngine.PostProcessing
 		[Serializable]
 		public struct Settings
 		{
-			public Color color;
-			public Vector2 center;
-			public float intensity, smoothness, roundness;
+			public float intensity;
 		}
 		[SerializeField] Settings m_Settings;
 		public bool enabled = true;

@@ -9,9 +9,6 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_Orthographic;
 		[SerializeField] float m_OrthographicSize = 5f, m_FieldOfView = 60f;
-		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 
 		public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
 
@@ -96,7 +93,6 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		[SerializeField] Vector3 m_Center, m_Size = Vector3.one;
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 		internal override Vector3 LocalCenter => m_Center;
 		internal override Vector3 LocalSize => m_Size;
@@ -128,13 +124,10 @@ namespace UnityEngine
 	public class Texture : Object { public int width { get; set; } public int height { get; set; } }
 	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
 	public class Font : Object { }
-	public class Mesh : Object { }
 
 	public class Sprite : Object
 	{
 		[SerializeField] Texture2D m_Texture;
-		public Texture2D texture => m_Texture;
-		public Rect rect => new Rect(0, 0, m_Texture?.width ?? 0, m_Texture?.height ?? 0);
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { m_Texture = texture, name = texture?.name ?? "" };
 	}
 
@@ -146,24 +139,15 @@ namespace UnityEngine
 		public Material(Shader shader) { m_Shader = shader; name = shader?.name ?? ""; }
 		public Material(Material source) { m_Shader = source.m_Shader; m_Color = source.m_Color; name = source.name; }
 		Material() { }
-		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 		public void SetFloat(string n, float v) { m_floats[n] = v; }
 		public void SetFloat(int id, float v) { m_floats[id.ToString()] = v; }
-		public float GetFloat(string n) => m_floats.TryGetValue(n, out float v) ? v : 0f;
-		public float GetFloat(int id) => GetFloat(id.ToString());
-		public void SetColor(string n, Color c) { if (n == "_Color") m_Color = c; }
-		public void SetColor(int id, Color c) { }
-		public void SetTexture(string n, Texture t) { }
-		public void SetTexture(int id, Texture t) { }
 	}
 
 	public sealed class MaterialPropertyBlock
 	{
 		readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 		public void SetColor(string n, Color c) { m_values[n] = c; }
-		public void SetFloat(string n, float f) { m_values[n] = f; }
-		public void SetTexture(string n, Texture t) { m_values[n] = t; }
 		public Color GetColor(string n) => m_values.TryGetValue(n, out object c) && c is Color color ? color : Color.white;
 		public void Clear() { m_values.Clear(); }
 		internal void CopyFrom(MaterialPropertyBlock other) { m_values.Clear(); foreach (var p in other.m_values) m_values[p.Key] = p.Value; }
@@ -176,7 +160,6 @@ namespace UnityEngine
 		MaterialPropertyBlock m_block;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
-		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 		public Material material
 		{
 			get { if (m_Material == null) m_Material = new Material((Shader)null); return m_Material; }
@@ -195,7 +178,7 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class MeshFilter : Component { public Mesh sharedMesh { get; set; } public Mesh mesh { get; set; } }
+	public class MeshFilter : Component { }
 
 	public class TextMesh : Component
 	{
@@ -203,6 +186,5 @@ namespace UnityEngine
 		[SerializeField] Color m_Color = Color.white;
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
-		public Font font { get; set; }
 	}
 }

@@ -23,7 +23,6 @@ namespace UnityEngine.SceneManagement
 		public string name => data?.name;
 		public int buildIndex => data?.buildIndex ?? -1;
 		public int handle => data?.handle ?? 0;
-		public bool isLoaded => data != null && data.isLoaded;
 		public bool IsValid() => data != null;
 		public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
 		public static bool operator ==(Scene a, Scene b) => a.data == b.data;

@@ -106,10 +106,7 @@ namespace UnityEngine
 	public class CanvasGroup : Component
 	{
 		[SerializeField] float m_Alpha = 1f;
-		[SerializeField] bool m_Interactable = true, m_BlocksRaycasts = true;
 		public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
 	}
 }
 
@@ -121,10 +118,7 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		[SerializeField] Color m_Color = Color.white;
-		[SerializeField] Material m_Material;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
-		public RectTransform rectTransform => transform as RectTransform;
 	}
 	public class MaskableGraphic : Graphic { }
 
@@ -139,9 +133,7 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		[SerializeField] Sprite m_Sprite;
-		[SerializeField] float m_FillAmount = 1f;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 	}
 
 	public class RawImage : MaskableGraphic
@@ -153,9 +145,7 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		[SerializeField] bool m_Interactable = true;
-		[SerializeField] Graphic m_TargetGraphic;
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public bool IsInteractable() => m_Interactable && isActiveAndEnabled;
 	}
 
@@ -173,36 +163,19 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class ToggleGroup : UIBehaviour
-	{
-		internal readonly List<Toggle> m_toggles = new List<Toggle>();
-		internal void NotifyOn(Toggle on) { foreach (Toggle t in m_toggles.ToArray()) if (t != on && t.isOn) t.isOn = false; }
-	}
-
 	public class Toggle : Selectable
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		[SerializeField] bool m_IsOn;
-		[SerializeField] ToggleGroup m_Group;
 		[SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
-		[SerializeField] Graphic m_Graphic;
 		public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public Graphic graphic { get { return m_Graphic; } set { m_Graphic = value; } }
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set { m_Group?.m_toggles.Remove(this); m_Group = value; m_Group?.m_toggles.Add(this); }
-		}
-		void Awake() { m_Group?.m_toggles.Add(this); }
 		public bool isOn
 		{
 			get { return m_IsOn; }
 			set
 			{
 				if (m_IsOn == value) return;
-				if (!value && m_Group != null && !m_Group.m_toggles.Any(t => t != this && t.isOn)) return;
 				m_IsOn = value;
-				if (value) m_Group?.NotifyOn(this);
 				m_OnValueChanged.Invoke(value);
 			}
 		}
