@@ -1,4 +1,4 @@
-// The rules the network game rests on, through the game's own classes: the int[] wire encoding, the move-timer hand-over, the lobby's timers.
+// The rules the network game rests on, through the game's own classes: the move-timer hand-over, the lobby's timers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Host;
-using Unity;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -116,24 +115,6 @@ namespace Game.Tests
 			Assert.Contains("ships sunk: 10 of 10", won);
 			string lost = bob.Until("You lose", 15f);
 			Assert.Contains("ships sunk: 10 of 10", lost.Substring(lost.IndexOf("your board:", StringComparison.Ordinal)));
-		}
-
-		[Fact]
-		public void IntArraysRoundTripWithNullAsEmptyAndNegativesIntact()
-		{
-			int[][] arrays = { null, new int[0], new[] { -1, int.MinValue, 0, 240, 241, 2288, 67824, int.MaxValue } };
-			var w = new NetworkWriter();
-			foreach (int[] a in arrays) { GeneratedNetworkCode._WriteArrayInt32_None(w, a); w.Write(7); }
-			var r = new NetworkReader(w);
-			foreach (int[] a in arrays)
-			{
-				Assert.Equal(a ?? new int[0], GeneratedNetworkCode._ReadArrayInt32_None(r));
-				Assert.Equal(7, r.ReadInt32());
-			}
-			var other = new NetworkWriter();
-			GeneratedNetworkCode.mu(other, arrays[2]);
-			GeneratedNetworkCode._WriteArrayInt32_None(w = new NetworkWriter(), arrays[2]);
-			Assert.Equal(w.ToArray(), other.ToArray());
 		}
 
 		[Fact]

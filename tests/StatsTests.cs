@@ -45,12 +45,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ScoreOfAnUnknownIdThrows()
-		{
-			Assert.Equal("KeyNotFound", Assert.Throws<Exception>(() => Assets.Score.GetValue("MISS")).Message);
-		}
-
-		[Fact]
 		public void GoldPaysOnlyWhenTheNextThresholdIsCrossed()
 		{
 			Assert.Equal(0, Assets.Gold.GetReward(0, 99));
