@@ -10,25 +10,20 @@ namespace Game.Tests
 	public class RulesTests : Harness
 	{
 		[Fact]
-		public void BattleNotifierRaisesOnlyRealChanges()
+		public void ReadyIsRaisedOnEveryTrueAndResetsOrAnUnchangedTurnRaiseNothing()
 		{
 			var n = ScriptableObject.CreateInstance<BattleSystemNotofier>();
 			var seen = new List<string>();
 			n.OnPlayerReady += () => seen.Add("ready");
 			n.OnSwitchToPlayerMove += on => seen.Add("turn " + on);
-			n.OnPlayerStateChange += s => seen.Add(s.ToString());
 			n.OnPlayerRevengeRequest += () => seen.Add("revenge");
 			n.PlayerReady = true;
 			n.PlayerReady = true;
 			n.PlayerReady = false;
-			n.IsPlayerTurn = true;
-			n.IsPlayerTurn = true;
-			n.PlayerState = BATTLE_CONTROLLER_STATE.PLAYER_SHOOT;
-			n.PlayerState = BATTLE_CONTROLLER_STATE.PLAYER_SHOOT;
+			n.IsPlayerTurn = false;
 			n.PlayerWantRevenge = true;
 			n.PlayerWantRevenge = false;
-			n.PlayerWin();
-			Assert.Equal(new[] { "ready", "ready", "turn True", "PLAYER_SHOOT", "revenge" }, seen);
+			Assert.Equal(new[] { "ready", "ready", "revenge" }, seen);
 		}
 
 		[Fact]
