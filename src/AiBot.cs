@@ -81,17 +81,17 @@ public class AiBot : BattleController {
     }
 
     /// <summary>
-    /// Only misses update the hunt state. Border indices 0 and 4 are treated as the vertical
+    /// Only hits update the hunt state. Border indices 0 and 4 are treated as the vertical
     /// neighbours and 2 and 6 as the horizontal ones.
     /// </summary>
     void ShootResult(int cellId, SHOOT_RESULT result) {
-        if (result == SHOOT_RESULT.MISS) {
+        if (result == SHOOT_RESULT.HIT) {
             // An empty candidate list means no ship is being chased, so the orientation guess is
             // reset.
             if (m_cellToCheck.Count == 0) {
                 m_targetDirection = SHIP_DIRECTION.UNKNOWN;
             }
-            // A miss next to the previous cell fixes the axis: missing along 0/4 sets VERTICAL,
+            // A hit next to the previous hit fixes the axis: hitting along 0/4 sets VERTICAL,
             // any other neighbour sets HORIZONTAL, then candidates on the crossing axis are
             // dropped.
             if (m_lastHitCell != null && m_targetDirection == SHIP_DIRECTION.UNKNOWN) {

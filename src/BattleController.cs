@@ -1169,7 +1169,6 @@ public class BattleController : MonoBehaviour
 		if (_lastEnemyShoot == cellId)
 			return;
 
-		m_turnsSkipped = 0;
 		_lastEnemyShoot = cellId;
 
 		Cell[] myShipCells = m_PlayerBoard.Board;

@@ -894,6 +894,10 @@ public class ShipPlacer
 		Ship ship = shipkeeper.ship;
 		List<Cell> cellList = new List<Cell>();
 		List<Cell> scannedCell = new List<Cell>();
+		// Cleared first so no template cell, such as one past the board's edge, keeps a stale
+		// keeper from an earlier try.
+		foreach (Cell cell in ship.Cells)
+			cell.cellKeeper = null;
 		ship.startCell.cellKeeper = ck;
 		cellList.Add(ship.startCell);
 		if(updatedCells == null)
@@ -921,9 +925,6 @@ public class ShipPlacer
 						{
 							if(!cellList.Contains(currBorderCell))
 							{
-								// Cleared first so a template cell that falls off the board keeps
-								// no stale keeper from an earlier try.
-								currBorderCell.cellKeeper = null;
 								Cell borderedCell = originCellKeeper.m_cell.BorderCell[i];
 								if(borderedCell != null)
 								{

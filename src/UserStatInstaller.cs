@@ -29,8 +29,12 @@ public class UserStatInstaller : MonoInstaller<UserStatInstaller>
 
     public override void InstallBindings()
     {
-        // Only the mobile stats data is used here; the Steam field is not read.
+        // Mobile builds use the mobile stats data, the PC build the Steam data.
+#if UNITY_ANDROID || UNITY_IOS
         IUserStatsData statsConfig = _statsMOblie;
+#else
+        IUserStatsData statsConfig = _statsSteam;
+#endif
         UserStatsHandler score = new UserStatsHandler(_scoreConfig, _goldConfig, _winLoseInRowConfig, statsConfig);
         Container.Bind<UserStatsHandler>().FromInstance(score).AsSingle();
     }

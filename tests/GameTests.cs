@@ -22,12 +22,13 @@ namespace Game.Tests
 		}
 
 		/// <summary>A drag that lasts longer than a quick tap, which would rotate the ship.</summary>
-		void Drag(string ship, int x, int y)
+		void Drag(string ship, int x, int y, string via = null)
 		{
 			Type("mouse " + ship);
 			Type("down");
 			Frames(2);
 			Thread.Sleep(150);
+			if (via != null) { Type("mouse player " + via); Frames(2); }
 			Type("mouse player " + x + " " + y);
 			Frames(2);
 			Type("up");
@@ -51,10 +52,15 @@ namespace Game.Tests
 		public void ShipsAreDraggedOntoTheBoardAndBadDropsHandled()
 		{
 			StartGame();
+			Drag("Ship4", 0, 9, via: "0 5");
+			Assert.DoesNotContain(Player.m_PlayerBoard.Board, c => c.ship == Ship("Ship4").ship && c.position.y < 8);
+			Drag("Ship1a", 1, 4);
+			Assert.True(Ship("Ship1a").OnBoard);
+
 			Drag("Ship4", 3, 4);
 			Assert.True(Ship("Ship4").OnBoard);
 			string screen = Screen();
-			Assert.True(screen.Contains("4 ...#......"), screen);
+			Assert.True(screen.Contains("4 .#.#......"), screen);
 
 			Drag("Ship3a", 4, 5);
 			Assert.Equal(Player.m_PlayerBoard.Board.First(c => c.position.x == 4 && c.position.y == 5).cellKeeper, Ship("Ship3a").ship.startCell.cellKeeper);
@@ -132,6 +138,13 @@ namespace Game.Tests
 			Seconds(2f);
 			Assert.True(Active("AutoPlaceButton"));
 			Assert.False(Active("WinPanel"));
+			Type("press PauseButton");
+			Type("press PauseExitButton");
+			Seconds(3f);
+			string menu = Screen();
+			string score = System.Text.RegularExpressions.Regex.Match(menu, "Score: ([1-9][0-9]*)").Groups[1].Value;
+			Assert.Matches("Gold: [1-9]", menu);
+			Assert.Contains("Points: " + score + "\n", menu);
 			Assert.Empty(Errors());
 		}
 
@@ -143,14 +156,13 @@ namespace Game.Tests
 			Type("press AutoPlaceButton");
 			Type("press StartButton");
 			var misses = new Queue<IntVector2>(BotCells(withShip: false));
-			var shots = new HashSet<int>();
-			int last = -1;
+			var shots = new List<int>();
 			Assets.PlayerBattle.OnEnemyShoot += id =>
 			{
 				// The bot shoots each cell once; a shot sent again while its answer is pending is the same message.
-				if (id == last) return;
-				last = id;
-				Assert.True(shots.Add(id));
+				if (shots.Count > 0 && id == shots[^1]) return;
+				Assert.DoesNotContain(id, shots);
+				shots.Add(id);
 			};
 			while (!Active("LosePanel"))
 			{
@@ -159,6 +171,12 @@ namespace Game.Tests
 			}
 			Assert.Equal(20, Player.m_PlayerBoard.Board.Count(c => c.ship != null && c.state == Cell.CELL_STATE.HIT));
 			Assert.True(shots.Count >= 20);
+			// After its first hit that does not sink a ship, the computer shoots next to that hit.
+			Cell At(int id) => Player.m_PlayerBoard.Board.First(c => c.Id == id);
+			int hit = Enumerable.Range(0, shots.Count).First(i => At(shots[i]).ship is Ship s
+				&& s.Cells.Any(c => shots.IndexOf(c.cellKeeper.m_cell.Id) is int k && (k < 0 || k > i)));
+			IntVector2 a = At(shots[hit]).position, b = At(shots[hit + 1]).position;
+			Assert.Equal(1, System.Math.Abs(a.x - b.x) + System.Math.Abs(a.y - b.y));
 			Time.timeScale = 1f;
 			Assert.Empty(Errors());
 		}

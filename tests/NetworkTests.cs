@@ -82,12 +82,9 @@ namespace Game.Tests
 
 	public class NetworkTests : Harness
 	{
-		/// <summary>Alice hosts, Bob joins; Bob leaves his ships to the placement timer, then Alice sinks them all.</summary>
-		[Fact]
-		public void TwoHostProcessesPlayANetworkGameToItsEnd()
+		/// <summary>Alice hosts, Bob joins; Alice places her ships, Bob leaves his to the placement timer; returns Bob's ship cells.</summary>
+		static List<string> Join(HostProcess alice, HostProcess bob)
 		{
-			using var alice = new HostProcess("Alice", 7793, 10f);
-			using var bob = new HostProcess("Bob", 7793, 10f);
 			foreach (HostProcess p in new[] { alice, bob })
 			{
 				p.Until("[NetworkButton]", 20f);
@@ -102,8 +99,16 @@ namespace Game.Tests
 			Assert.Contains("PlayerName: Bob", lobby[1]);
 			alice.Until("[AutoPlaceButton]", 15f);
 			alice.Type("press AutoPlaceButton", "wait 0.3", "press StartButton");
+			return HostProcess.Ships(bob.Until("enemy board:", 20f));
+		}
 
-			List<string> ships = HostProcess.Ships(bob.Until("enemy board:", 20f));
+		/// <summary>Bob's ships are placed by the timer, then Alice sinks them all.</summary>
+		[Fact]
+		public void TwoHostProcessesPlayANetworkGameToItsEnd()
+		{
+			using var alice = new HostProcess("Alice", 7793, 10f);
+			using var bob = new HostProcess("Bob", 7793, 10f);
+			List<string> ships = Join(alice, bob);
 			Assert.Equal(20, ships.Count);
 			string won = null;
 			for (int pass = 0; pass < 3 && won == null; pass++)
@@ -115,6 +120,18 @@ namespace Game.Tests
 			Assert.Contains("ships sunk: 10 of 10", won);
 			string lost = bob.Until("You lose", 15f);
 			Assert.Contains("ships sunk: 10 of 10", lost.Substring(lost.IndexOf("your board:", StringComparison.Ordinal)));
+		}
+
+		/// <summary>Alice shoots at empty cells whenever it is her turn; Bob never shoots, and his third timeout ends the game.</summary>
+		[Fact]
+		public void AnIdlePlayerIsEndedAfterMaxTurnsSkipTimeoutsWhileTheOtherShoots()
+		{
+			using var alice = new HostProcess("Alice", 7794, 10f);
+			using var bob = new HostProcess("Bob", 7794, 10f);
+			List<string> ships = Join(alice, bob);
+			foreach (int i in Enumerable.Range(0, 100).Where(i => !ships.Contains(i % 10 + " " + i / 10)))
+				alice.Type("click enemy " + i % 10 + " " + i / 10, "wait 0.2");
+			bob.Until("InactivePanel:", 20f);
 		}
 
 		[Fact]
