@@ -102,7 +102,7 @@ namespace Host
 					languages[i].Texts.Add(new LocatisationText
 					{
 						name = cells[0], Id = cells[0], TextType = (TextFontType)Enum.Parse(typeof(TextFontType), cells[1]),
-						Text = i + 2 < cells.Length && cells[i + 2].Length > 0 ? cells[i + 2] : cells[2]
+						Text = cells[i + 2]
 					});
 			}
 			var config = Asset<LocalisationConfig>("", ("Languages", languages));

@@ -26,9 +26,9 @@ namespace Host
 			return Find(system) ?? throw new InvalidOperationException("the " + name + " board is not built");
 		}
 
-		static Vector3 Screen(Vector3 world) => (Camera.main ?? throw new InvalidOperationException("no main camera")).WorldToScreenPoint(world);
+		public static Vector3 Screen(Vector3 world) => (Camera.main ?? throw new InvalidOperationException("no main camera")).WorldToScreenPoint(world);
 
-		static bool OnScreen(Vector3 p) => p.z > 0f && p.x >= 0f && p.y >= 0f && p.x <= UnityEngine.Screen.width && p.y <= UnityEngine.Screen.height;
+		public static bool OnScreen(Vector3 p) => p.z > 0f && p.x >= 0f && p.y >= 0f && p.x <= UnityEngine.Screen.width && p.y <= UnityEngine.Screen.height;
 
 		/// <summary>The screen point of cell (x, y) of the named board, x and y from 0 as in Cell.position.</summary>
 		public static Vector3 CellScreenPoint(string board, int x, int y)
@@ -65,16 +65,13 @@ namespace Host
 			return '.';
 		}
 
-		/// <summary>Appends each board of the active scene that the camera shows, row 9 on top, with its sunk ships.</summary>
+		/// <summary>Appends each board of the active scene that the camera shows, row 9 on top.</summary>
 		public static void Print(StringBuilder sb)
 		{
 			BattleController bc = Player;
 			if (bc == null || Camera.main == null) return;
 			ShipPlacer placer = Object.FindObjectOfType<ShipPlacer>();
-			ShipKeeper[] mine = bc.m_shipNotifier.GetAllShips();
-			AiBot bot = Object.FindObjectOfType<AiBot>();
-			int enemySunk = bot != null ? bot.m_shipNotifier.GetAllShips().Count(s => s.Sunk) : mine.Length - bc.m_enemyShipsLeft.Count;
-			foreach (var (title, system, sunk) in new[] { ("your board", bc.m_PlayerBoard, mine.Count(s => s.Sunk)), ("enemy board", bc.m_EnemyBoard, enemySunk) })
+			foreach (var (title, system) in new[] { ("your board", bc.m_PlayerBoard), ("enemy board", bc.m_EnemyBoard) })
 			{
 				GameBoard b = Find(system);
 				if (b == null || !OnScreen(Screen(b.m_board[b.m_sizeX / 2, b.m_sizeY / 2].cellKeeper.transform.position))) continue;
@@ -87,7 +84,6 @@ namespace Host
 					sb.AppendLine();
 				}
 				sb.AppendLine("  " + string.Concat(Enumerable.Range(0, b.m_sizeX).Select(x => x % 10)));
-				sb.AppendLine("ships sunk: " + sunk + " of " + mine.Length);
 			}
 		}
 	}

@@ -3,6 +3,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -80,6 +81,21 @@ namespace Host
 			Button b = Ui(name, parent).Add<Image>().gameObject.Add<Button>();
 			foreach (UnityAction a in onClick) UnityEventTools.AddPersistentListener(b.onClick, a);
 			return b;
+		}
+
+		/// <summary>An event trigger entry, as set in the inspector: the pointer event calls the given methods.</summary>
+		public static void Trigger(this GameObject go, EventTriggerType id, params UnityAction[] calls)
+		{
+			var entry = new EventTrigger.Entry { eventID = id };
+			foreach (UnityAction a in calls) UnityEventTools.AddVoidPersistentListener(entry.callback, a);
+			(go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>()).triggers.Add(entry);
+		}
+
+		/// <summary>The pointer entering and leaving the object calls the given methods.</summary>
+		public static void HoverTrigger(this GameObject go, UnityAction onHover, UnityAction onReleaseHover)
+		{
+			go.Trigger(EventTriggerType.PointerEnter, onHover);
+			go.Trigger(EventTriggerType.PointerExit, onReleaseHover);
 		}
 
 		public static Toggle Toggle(string name, Transform parent, bool isOn, params UnityAction<bool>[] onChange)

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -12,6 +13,7 @@ namespace Host
 	public class Commands
 	{
 		float m_wait;
+		GameObject m_pointerOver;
 		readonly Queue<Action> m_steps = new Queue<Action>();
 
 		/// <summary>True while a command still has frames to play or time to wait.</summary>
@@ -39,16 +41,16 @@ namespace Host
 					case "wait": m_wait = Float(words[1]); break;
 					case "print": Console.Write(ScreenPrinter.Print()); break;
 					case "press": Press(rest); break;
-					case "slider": Find<Slider>(words[1]).value = Float(words[2]); Release(words[1]); break;
+					case "slider": Find<Slider>(words[1]).value = Float(words[2]); Find<EventTrigger>(words[1]).OnPointerUp(new PointerEventData(EventSystem.current)); break;
 					case "dropdown": SelectOption(Find<Dropdown>(words[1]), string.Join(" ", words.Skip(2))); break;
 					case "gui": GUILayout.Press(rest); break;
 					case "menu": ContextMenu(words[1], string.Join(" ", words.Skip(2))); break;
 					case "set": SetField(words[1], words[2], string.Join(" ", words.Skip(3))); break;
-					case "mouse": Input.mousePosition = Point(words, 1); break;
+					case "mouse": Input.mousePosition = Point(words, 1); PointerOver(words.Length == 2 ? Find(words[1]) : null); break;
 					case "down": Input.PressMouse(0); break;
 					case "up": Input.ReleaseMouse(0); break;
-					case "click": Click(Point(words, 1)); break;
-					case "drag": Drag(words); break;
+					case "click": Click(Point(words, 1)); PointerOver(null); break;
+					case "drag": Drag(words); PointerOver(null); break;
 					case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down"); break;
 					default: Console.WriteLine("unknown command: " + words[0]); break;
 				}
@@ -76,10 +78,14 @@ namespace Host
 			else Click(Boards.ObjectScreenPoint(name));
 		}
 
-		/// <summary>The slider's release: what its pointer-up trigger calls.</summary>
-		static void Release(string name)
+		/// <summary>The pointer is over a UI object or elsewhere: as the event system, tells the object it leaves and the one it enters.</summary>
+		void PointerOver(GameObject go)
 		{
-			Find(name).GetComponent<PlayMusciOnReleaseSlider>()?.PlayMusic();
+			if (go != null && !(go.transform is RectTransform)) go = null;
+			if (go == m_pointerOver) return;
+			if (m_pointerOver != null) m_pointerOver.GetComponent<EventTrigger>()?.OnPointerExit(new PointerEventData(EventSystem.current));
+			m_pointerOver = go;
+			if (go != null) go.GetComponent<EventTrigger>()?.OnPointerEnter(new PointerEventData(EventSystem.current));
 		}
 
 		static void SelectOption(Dropdown d, string option)

@@ -20,6 +20,8 @@ namespace Host
 				PrintUi(canvas.transform, 0, Vector2.zero, sb);
 			foreach (TextMesh t in Object.FindObjectsOfType<TextMesh>().Where(t => t.text.Length > 0))
 				sb.AppendLine(t.name + ": " + t.text);
+			foreach (TutorialCursor hand in Object.FindObjectsOfType<TutorialCursor>().Where(h => !(h.transform is RectTransform) && Camera.main != null && Boards.OnScreen(Boards.Screen(h.transform.position))))
+				sb.AppendLine(hand.name + ": pointing at " + Nearest<ShipKeeper>(hand.transform));
 			foreach (string l in GUILayout.Drawn) sb.AppendLine("gui: " + l);
 			Boards.Print(sb);
 			lock (Debug.Lines)
@@ -37,7 +39,7 @@ namespace Host
 		{
 			if (t is RectTransform r && t.GetComponent<Canvas>() == null) offset += r.anchoredPosition;
 			if (!t.gameObject.activeInHierarchy || t.localScale.x == 0f || t.GetComponent<CanvasGroup>()?.alpha == 0f
-				|| Mathf.Abs(offset.x) > 1010f || Mathf.Abs(offset.y) > 590f) return;
+				|| !(Mathf.Abs(offset.x) <= 1010f && Mathf.Abs(offset.y) <= 590f)) return;
 			string line = Describe(t.gameObject);
 			if (line != null) sb.Append(' ', depth * 2).AppendLine(line);
 			foreach (Transform child in t) PrintUi(child, line != null ? depth + 1 : depth, offset, sb);
@@ -45,6 +47,7 @@ namespace Host
 
 		static string Describe(GameObject go)
 		{
+			if (go.GetComponent<TutorialCursor>() != null) return go.name + ": pointing at " + Nearest<Button>(go.transform);
 			if (go.GetComponent<Button>() is Button b) return "[" + go.name + "]" + (b.interactable ? "" : " (disabled)") + Caption(go);
 			if (go.GetComponent<Toggle>() is Toggle t) return "[" + (t.isOn ? "x" : " ") + "] " + go.name + (t.interactable ? "" : " (locked)") + Caption(go);
 			if (go.GetComponent<Slider>() is Slider s) return go.name + " = " + s.value.ToString("0.#");
@@ -57,6 +60,10 @@ namespace Host
 			}
 			return go.GetComponent<Canvas>() != null || go.transform.childCount > 0 && go.GetComponentsInChildren<Text>().Length > 0 ? go.name + ":" : null;
 		}
+
+		/// <summary>The name of the active object of that kind nearest to t.</summary>
+		static string Nearest<T>(Transform t) where T : Component
+			=> Object.FindObjectsOfType<T>().OrderBy(c => Vector2.Distance(c.transform.position, t.position)).FirstOrDefault()?.name;
 
 		static string Caption(GameObject go)
 		{

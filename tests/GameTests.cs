@@ -100,9 +100,10 @@ namespace Game.Tests
 			StartGame(tutorial: true);
 			string screen = Screen();
 			Assert.True(screen.Contains("[AutoPlaceButton] (disabled)"), screen);
-			Seconds(1.5f);
+			Until(() => Screen().Contains("TutorialHand3D: pointing at Ship4"), 3f, "the tutorial hand at the ship to drag");
 			Drag("Ship4", 3, 4);
 			Seconds(1f);
+			Assert.Contains("TutorialHand: pointing at RotateButton", Screen());
 			Type("press RotateButton");
 			Seconds(1f);
 			Type("press AutoPlaceButton");
@@ -129,7 +130,7 @@ namespace Game.Tests
 			Type("press StartButton");
 			foreach (IntVector2 cell in BotCells(withShip: true)) Shoot(cell);
 			Until(() => Active("WinPanel"), 60f, "the win panel");
-			Assert.Contains("ships sunk: 10 of 10", Screen());
+			Assert.Equal(20, HostProcess.Ships(Screen(), "enemy board:", 'X').Count);
 			Assert.All(Player.m_PlayerBoard.Board, c => Assert.Equal(Cell.CELL_STATE.EMPTY, c.state));
 			Until(() => Active("RematchButton"), 20f, "the rematch button");
 			Until(() => System.Text.RegularExpressions.Regex.IsMatch(Screen(), "TotalPoints: [1-9]"), 20f, "the points counted");

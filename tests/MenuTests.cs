@@ -23,6 +23,9 @@ namespace Game.Tests
 			Assert.Contains("[PlayButton] Play", screen);
 			Assert.Contains("Score: 0", screen);
 			Assert.NotNull(MusicManager.Instance);
+			Type("mouse PlayButton");
+			Seconds(0.1f);
+			Assert.NotEqual(Vector3.one, GameObject.Find("PlayButton").transform.localScale);
 			Assert.Empty(Errors());
 		}
 
@@ -45,6 +48,12 @@ namespace Game.Tests
 			StartToMenu();
 			Type("press SettingsButton");
 			Seconds(1f);
+			Type("dropdown LanguageDropdown russian");
+			Type("press BackButton");
+			Seconds(2f);
+			Assert.Contains("[SettingsButton] Settings", Screen());
+			Type("press SettingsButton");
+			Seconds(1f);
 			Type("press HardToggle");
 			Type("press TutorialButton");
 			Type("dropdown LanguageDropdown russian");
@@ -54,7 +63,9 @@ namespace Game.Tests
 			Type("dropdown ResolutionDropdown 1280 * 720");
 			Type("press FullScreenToggle");
 			Type("press ApplyResolutionButton");
-			Seconds(1f);
+			Type("press BackButton");
+			Seconds(2f);
+			Assert.Contains("[SettingsButton] Настройки", Screen());
 			PlayerPrefs.Save();
 
 			Restart();

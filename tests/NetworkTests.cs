@@ -65,11 +65,11 @@ namespace Game.Tests
 
 		public string Until(string text, float seconds) => Until(seconds, (this, text))[0];
 
-		/// <summary>The cells of a board ('#' ships) in the screen given, as "x y".</summary>
-		public static List<string> Ships(string screen, string board = "your board:")
+		/// <summary>The cells of a board with a mark ('#' ships, 'X' hits) in the screen given, as "x y".</summary>
+		public static List<string> Ships(string screen, string board = "your board:", char mark = '#')
 		{
 			string[] rows = screen.Substring(screen.IndexOf(board, StringComparison.Ordinal)).Split('\n').Skip(1).Take(10).ToArray();
-			return Enumerable.Range(0, 100).Where(i => rows[i / 10][2 + i % 10] == '#').Select(i => i % 10 + " " + (9 - i / 10)).ToList();
+			return Enumerable.Range(0, 100).Where(i => rows[i / 10][2 + i % 10] == mark).Select(i => i % 10 + " " + (9 - i / 10)).ToList();
 		}
 
 		public void Dispose()
@@ -117,9 +117,8 @@ namespace Game.Tests
 				try { won = alice.Until("You win!", 15f); }
 				catch (TimeoutException) when (pass < 2) { }
 			}
-			Assert.Contains("ships sunk: 10 of 10", won);
-			string lost = bob.Until("You lose", 15f);
-			Assert.Contains("ships sunk: 10 of 10", lost.Substring(lost.IndexOf("your board:", StringComparison.Ordinal)));
+			Assert.Equal(ships, HostProcess.Ships(won, "enemy board:", 'X'));
+			Assert.Equal(ships, HostProcess.Ships(bob.Until("You lose", 15f), "your board:", 'X'));
 		}
 
 		/// <summary>Alice shoots at empty cells whenever it is her turn; Bob never shoots, and his third timeout ends the game.</summary>

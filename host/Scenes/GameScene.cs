@@ -77,7 +77,7 @@ namespace Host
 
 			// ---- the camera: it starts on the player's board and the ship box, then flies between poses that keep both boards in view ----
 			Camera cam = MainCamera();
-			cam.transform.position = new Vector3(-1.5f, 4.5f, -11f);
+			cam.transform.position = new Vector3(-1.5f, 4.5f, -16f);
 			Transform poses = Go("CameraPoses").transform;
 			BattleCamera Pose(string name, float x) => Go(name, poses, false).At(x, 4.5f, -15f).Add<BattleCamera>();
 			Transform loserPos = Go("CameraLoser", poses, false).At(11.5f, 4.5f, -16f).transform;
@@ -122,7 +122,7 @@ namespace Host
 			GameObject player = Go("Player", null, false), supportBot = Go("SupportBot", null, false);
 			Go("SupportBotSelector").Add<SupportBotSelector>(("Player", player), ("SupportBot", supportBot));
 			GameObject botGo = Go("AiBot");
-			Go("BattleConnector").Add<BattleConnector>(("player1", me), ("player2", bot));
+			var connector = Go("BattleConnector").Add<BattleConnector>(("player1", me), ("player2", bot));
 			ShotFire shotFire = Go("ShotFire").Add<ShotFire>(("_hitEffectConfig", Assets.HitEffects));
 			GameObject eyesGo = Go("SimpleEyes");
 			SimpleEyes simpleEyes = eyesGo.Add<SimpleEyes>(("_eyes", Assets.Skeleton("Eyes", eyesGo.transform, Assets.EyesData)), ("_animationConfig", Assets.AnimationConfig));
@@ -147,6 +147,7 @@ namespace Host
 				UnityEventTools.AddPersistentListener(b.onClick, afterSquash ? anim.OnClickWithAnimationNotFinished : (UnityAction)anim.OnClick);
 				if (afterSquash) UnityEventTools.AddVoidPersistentListener(anim.callBack, action);
 				else UnityEventTools.AddPersistentListener(b.onClick, action);
+				b.gameObject.HoverTrigger(anim.OnHover, anim.OnReleaseHover);
 				return b;
 			}
 			Button autoPlace = PlaceButton("AutoPlaceButton", "Game_AutoPlace", -300f, placer.AutoPlace);
@@ -169,6 +170,7 @@ namespace Host
 			var exitAnim = pauseExit.gameObject.Add<ButtonAnimation2>(("callBack", new EventTrigger.TriggerEvent()));
 			UnityEventTools.AddPersistentListener(pauseExit.onClick, exitAnim.OnClickWithAnimationNotFinished);
 			UnityEventTools.AddVoidPersistentListener(exitAnim.callBack, exitMenu.Exit);
+			pauseExit.gameObject.HoverTrigger(exitAnim.OnHover, exitAnim.OnReleaseHover);
 			ShowButton("PauseButton", canvas, "Game_Pause", pause, true).gameObject.At(900f, 500f);
 
 			// the enemy ships left, by size, and the hint after inactivity
@@ -236,10 +238,10 @@ namespace Host
 				.Set("m_enemyExitText", enemyExitText).Set("m_playerRevenge", playerRevenge).Set("m_enemyRevenge", enemyRevenge).Set("_revengeProgress", revengeProgress)
 				.Set("_shipPlacemntHolder", placement).Set("_mainCamera", cam.gameObject).Set("_onLoserPosition", loserPos);
 
-			TutorialCursor cursorUi = TutorialHand("TutorialHand", canvas, true);
+			TutorialCursor cursorUi = TutorialHand("TutorialHand", placement.transform, true);
 			tutorialGo.Add<Tutorial>(("_cursorIn3d", cursor3d), ("_cursorInUI", cursorUi), ("_shipPlacer", placer), ("_rotateBtn", rotate.GetComponent<RectTransform>()),
 				("_autoBtn", autoPlace.GetComponent<RectTransform>()), ("_start", start.GetComponent<RectTransform>()), ("_board", Assets.PlayerBoard));
-			Ui("DebugPanel", canvas, false);
+			connector.Set("_debugUI", Ui("DebugPanel", canvas, false));
 
 			// ---- the two sides' controllers ----
 			var controller = player.Add<BattleController>(("m_battleSystem", me), ("m_PlayerBoard", Assets.PlayerBoard), ("m_EnemyBoard", Assets.TargetBoard),

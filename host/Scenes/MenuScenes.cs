@@ -32,13 +32,14 @@ namespace Host
 			return t;
 		}
 
-		/// <summary>A button with a localised caption and the click animation that calls the action after its squash.</summary>
-		static Button AnimatedButton(string name, Transform parent, string textId, UnityAction action)
+		/// <summary>A button with a localised caption, the hover animation and the click animation that calls the actions after its squash.</summary>
+		static Button AnimatedButton(string name, Transform parent, string textId, params UnityAction[] actions)
 		{
 			Button b = Build.Button(name, parent);
 			var anim = b.gameObject.Add<ButtonAnimation2>(("callBack", new EventTrigger.TriggerEvent()));
-			UnityEventTools.AddVoidPersistentListener(anim.callBack, action);
+			foreach (UnityAction action in actions) UnityEventTools.AddVoidPersistentListener(anim.callBack, action);
 			UnityEventTools.AddPersistentListener(b.onClick, anim.OnClickWithAnimationNotFinished);
+			b.gameObject.HoverTrigger(anim.OnHover, anim.OnReleaseHover);
 			LocalLabel("Text", b.transform, textId);
 			return b;
 		}
@@ -138,18 +139,19 @@ namespace Host
 			LocalLabel("Text", on.transform, "Settings_On");
 			LocalLabel("Text", off.transform, "Settings_Off");
 
-			Slider SoundSlider(string name, string caption, float value)
+			// the slider's release plays a sound at the new volume and saves it
+			Slider SoundSlider(string name, string caption, float value, UnityAction save)
 			{
 				Slider s = Slider(name, canvas, -80f, 0f, value);
 				LocalLabel("Caption", s.transform, caption);
 				GameObject mute = Ui("Muted", s.transform);
 				LocalLabel("Text", mute.transform, "Settings_Muted");
 				s.gameObject.Add<DisableObjectOnLowerNumber>(("ToDisableGameObject", mute));
-				s.gameObject.Add<PlayMusciOnReleaseSlider>();
+				s.gameObject.Trigger(EventTriggerType.PointerUp, s.gameObject.Add<PlayMusciOnReleaseSlider>().PlayMusic, save);
 				return s;
 			}
-			Slider sound = SoundSlider("SoundSlider", "Settings_Sound", Assets.Sound.SfxVolumeOn);
-			Slider music = SoundSlider("MusicSlider", "Settings_Music", Assets.Sound.MusicVolumeOn);
+			Slider sound = SoundSlider("SoundSlider", "Settings_Sound", Assets.Sound.SfxVolumeOn, menu.SetSound);
+			Slider music = SoundSlider("MusicSlider", "Settings_Music", Assets.Sound.MusicVolumeOn, menu.SetMusic);
 
 			Transform avatar = Ui("Avatar", canvas).transform;
 			var eyes = Ui("AvatarEyes", avatar).Add<SkeletonGraphic>(("skeletonDataAsset", Assets.EyesData));
@@ -181,7 +183,8 @@ namespace Host
 			languages.Set("_langDropdown", langs).Set("_localizationConf", Assets.Localisation).Set("_languageLbl", LocalLabel("Caption", language, "Settings_Language"))
 				.Set("SettingsSystem", Assets.Settings).Set("Canvas", canvas.GetComponent<Canvas>());
 
-			AnimatedButton("BackButton", canvas, "Settings_Back", actions.LoadFirstSceme);
+			// leaving the settings undoes a language preview that was not applied
+			AnimatedButton("BackButton", canvas, "Settings_Back", languages.RestoreLanguage, actions.LoadFirstSceme);
 		}
 
 		static void BuildTestAchv()

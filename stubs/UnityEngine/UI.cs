@@ -90,9 +90,29 @@ namespace UnityEngine.EventSystems
 		public GameObject selectedObject { get; set; }
 	}
 
+	public class PointerEventData : BaseEventData
+	{
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+	}
+
+	public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerUp = 3 }
+
+	/// <summary>Calls the entries set in the inspector for the pointer events that the event system raises on its object.</summary>
 	public class EventTrigger : MonoBehaviour
 	{
 		[Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+		[Serializable] public class Entry
+		{
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+		[SerializeField] List<Entry> m_Delegates = new List<Entry>();
+		public List<Entry> triggers => m_Delegates;
+
+		void Execute(EventTriggerType id, BaseEventData eventData) { foreach (Entry e in m_Delegates.Where(e => e.eventID == id)) e.callback.Invoke(eventData); }
+		public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+		public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+		public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
 	}
 }
 
