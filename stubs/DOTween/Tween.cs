@@ -25,7 +25,6 @@ namespace DG.Tweening
 		internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
 		internal abstract void Startup();
 		internal abstract void Render(float position);
-		internal virtual void CollectTargets(List<object> into) { if (target != null) into.Add(target); }
 		internal virtual bool TargetDestroyed => target is UnityEngine.Object o && o == null;
 
 		// Puts the tween at time t (counted after its delay), loops included; true once every loop has run.
@@ -129,7 +128,7 @@ namespace DG.Tweening
 		{
 			if (!s_hooked) { s_hooked = true; Engine.PostUpdate += Update; }
 			s_active.Add(t);
-			Register(t, t, true);
+			Register(t, true);
 		}
 
 		// A tween put in a sequence is driven by it alone: it leaves the active list and its target's registry.
@@ -137,30 +136,26 @@ namespace DG.Tweening
 		internal static void Nest(Tween t)
 		{
 			s_active.Remove(t);
-			Register(t, t, false);
+			Register(t, false);
 		}
 
 		internal static void Kill(Tween t)
 		{
 			t.killed = true;
 			s_active.Remove(t);
-			Register(t, t, false);
+			Register(t, false);
 		}
 
-		static void Register(Tween source, Tween entry, bool add)
+		static void Register(Tween t, bool add)
 		{
-			var targets = new List<object>();
-			source.CollectTargets(targets);
-			foreach (object o in targets)
+			if (t.target == null) return;
+			if (!s_byTarget.TryGetValue(t.target, out List<Tween> list))
 			{
-				if (!s_byTarget.TryGetValue(o, out List<Tween> list))
-				{
-					if (!add) continue;
-					s_byTarget[o] = list = new List<Tween>();
-				}
-				if (!add) { list.Remove(entry); if (list.Count == 0) s_byTarget.Remove(o); }
-				else if (!list.Contains(entry)) list.Add(entry);
+				if (!add) return;
+				s_byTarget[t.target] = list = new List<Tween>();
 			}
+			if (!add) { list.Remove(t); if (list.Count == 0) s_byTarget.Remove(t.target); }
+			else if (!list.Contains(t)) list.Add(t);
 		}
 
 		// Runs op on every playing tween of target that no sequence holds; returns how many.
