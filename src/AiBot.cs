@@ -220,9 +220,8 @@ public class AiBot : BattleController {
             GameObject newGO = Instantiate(sk.gameObject);
             ShipKeeper newSk = newGO.GetComponent<ShipKeeper>();
             newSk.m_shipNotifier = m_shipNotifier;
-            // This assigns the source ship's variant to itself, so the clone keeps whatever
-            // variant Instantiate copied.
-            sk.VariantNumber = sk.VariantNumber;
+            // The clone takes the source ship's variant, so its cells and orientation match it.
+            newSk.VariantNumber = sk.VariantNumber;
             m_shipNotifier.AddShip(newSk);
         }
     }
@@ -259,9 +258,9 @@ public class AiBot : BattleController {
 
         bool blindShoot = true;
         if (m_cellToCheck.Count > 0) {
-            // Random.Range with ints excludes the upper bound, so Count - 1 never picks the last
-            // candidate; with one candidate it still returns index 0.
-            CellKeeper ck = m_cellToCheck[UnityEngine.Random.Range(0, m_cellToCheck.Count - 1)];
+            // Random.Range with ints excludes the upper bound, so Count lets every candidate be
+            // picked.
+            CellKeeper ck = m_cellToCheck[UnityEngine.Random.Range(0, m_cellToCheck.Count)];
             blindShoot = false;
             this.FireTo(ck);
         }
@@ -389,11 +388,11 @@ public class AiBot : BattleController {
             if (edgeCell) {
                 targetCell = GetEdgeCell(freeBorder);
             } else
-                targetCell = freeBorder[UnityEngine.Random.Range(0, freeBorder.Count - 1)];
+                targetCell = freeBorder[UnityEngine.Random.Range(0, freeBorder.Count)];
         } else if (edgeCell) {
             targetCell = GetEdgeCell(sourceCells);
         } else
-            targetCell = sourceCells[UnityEngine.Random.Range(0, sourceCells.Count - 1)];
+            targetCell = sourceCells[UnityEngine.Random.Range(0, sourceCells.Count)];
         return targetCell;
     }
 
@@ -414,9 +413,9 @@ public class AiBot : BattleController {
             }
         }
         if (edgeBorderCell.Count > 0) {
-            targetCell = edgeBorderCell[UnityEngine.Random.Range(0, edgeBorderCell.Count - 1)];
+            targetCell = edgeBorderCell[UnityEngine.Random.Range(0, edgeBorderCell.Count)];
         } else
-            targetCell = sourceCells[UnityEngine.Random.Range(0, sourceCells.Count - 1)];
+            targetCell = sourceCells[UnityEngine.Random.Range(0, sourceCells.Count)];
         return targetCell;
     }
 

@@ -11,7 +11,8 @@ public class AppearFromButtonInUI : MonoBehaviour
     private void OnEnable()
     {
         _tr = GetComponent<RectTransform>();
-        _tr.DOKill();
+        // A slide still running is completed first, so the shift starts from the resting place.
+        _tr.DOKill(true);
         // Shifts down by the offset, then slides back to its starting place over 1s after a 0.2s
         // delay.
         _tr.anchoredPosition -= _offset;

@@ -227,9 +227,10 @@ public class AvatarHandler : MonoBehaviour
     {
 
         // After a one-shot animation ends, idle plays again. The one-second gate stops idle from
-        // re-triggering itself on every completion.
+        // re-triggering itself on every completion; it does not hold back the end of another
+        // animation.
         double timeSpan = (DateTime.Now - _lastChangeAnimationTime).TotalSeconds;
-        if(timeSpan > 1.0)
+        if(timeSpan > 1.0 || trackentry.Animation.Name != _animationConfig.SpineAnimationSettings[_idForThisAvatar].Eyes.States.Idle)
         {
             _lastChangeAnimationTime = DateTime.Now;
             PlayIdle();

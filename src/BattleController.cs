@@ -501,7 +501,8 @@ public class BattleController : MonoBehaviour
 
 	protected virtual void MoveToPlayPlayerShootAnimPos()
 	{
-		m_battleSystem.PlayerMoveTimerStart(false, m_GameSettings.NetworkMoveTime);
+		if (m_GameSettings != null)
+			m_battleSystem.PlayerMoveTimerStart(false, m_GameSettings.NetworkMoveTime);
 		State = BATTLE_CONTROLLER_STATE.MOVE_TO_PLAYER_SHOOT_ANIMATION_POS;
 	}
 
@@ -597,7 +598,8 @@ public class BattleController : MonoBehaviour
 
 	protected virtual void MoveToEnemyShootAnimPos()
 	{
-		m_enemyBattleSystem.PlayerMoveTimerStart(false, m_GameSettings.NetworkMoveTime);
+		if (m_GameSettings != null)
+			m_enemyBattleSystem.PlayerMoveTimerStart(false, m_GameSettings.NetworkMoveTime);
 		State = BATTLE_CONTROLLER_STATE.MOVE_TO_ENEMY_SHOOT_ANIMATION_POS;
 	}
 
@@ -853,10 +855,8 @@ public class BattleController : MonoBehaviour
 							{
 								soundAlready = true;
 								StartCoroutine(IShowEnemyShip(ck));
-							}
-							if (ShowAnimations && withSound)
-							{
-								MusicManager.Instance.PlaySound(SoundType.EnemyShipSink);
+								if (withSound)
+									MusicManager.Instance.PlaySound(SoundType.EnemyShipSink);
 							}
 						}
 						break;
@@ -1383,10 +1383,11 @@ public class BattleController : MonoBehaviour
 		}
 		else
 		{
-			// A cell that was selected but never shot is reset to FREE so it does not stay
-			// highlighted after the move is lost.
+			// A cell that was selected but never shot is reset to FREE and dropped, so it does not
+			// stay highlighted or get fired on the next turn after the move is lost.
 			if (m_CellWaitResultAnimation != null)
 				m_CellWaitResultAnimation.SetVisualEffect(CellKeeper.VISUAL_EFFECT.FREE);
+			m_CellWaitResultAnimation = null;
 
 			if (playerMove)
 			{
@@ -1435,6 +1436,8 @@ public class BattleController : MonoBehaviour
 
 	void ResttAvatarIdleTime()
 	{
+		if (m_GameSettings == null)
+			return;
 		// The idle time is drawn between a third of the move time and the full move time; with a
 		// 30s move that gives 10 to 30s.
 		_awatarIdle = UnityEngine.Random.Range(m_GameSettings.NetworkMoveTime / 3f, m_GameSettings.NetworkMoveTime);

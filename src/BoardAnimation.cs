@@ -210,8 +210,8 @@ public class BoardAnimation : MonoBehaviour
 
         while (nums.Count > 0)
         {
-            // Four cells start per tick. Picks are removed, so each cell plays at most once.
-            for (int i = 0; i < 4; i++)
+            // Up to four cells start per tick. Picks are removed, so each cell plays at most once.
+            for (int i = 0; i < 4 && nums.Count > 0; i++)
             {
                 var num = GetRandomNum(nums);
                 _board[num.A, num.B].cellKeeper.GetComponent<SpriteAnimation>().StartAnimationOnce(null);

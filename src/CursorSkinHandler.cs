@@ -11,12 +11,10 @@ public class CursorSkinHandler : MonoBehaviour
     Vector2 HotSpot = new Vector2(10,10);
     private bool _isClick = false;
 
-    public void SetCursors(Texture2D onClick, Texture2D onIdle)
+    public void SetCursors(Texture2D onIdle, Texture2D onClick)
     {
-        // The arguments are stored crosswise: the onClick texture shows while idle and the onIdle
-        // texture shows while pressed.
-        OnIdle = onClick;
-        OnClick = onIdle;
+        OnIdle = onIdle;
+        OnClick = onClick;
         SetCursorToIdle();
     }
     

@@ -18,10 +18,9 @@ public class EnabelInRowAnimation : MonoBehaviour
         StopAllCoroutines();
         for (int i = 0; i < _listOfObjects.Count; i++)
         {
-            // Every item starts hidden at zero scale; completing leftover tweens afterwards snaps
-            // them to their end values first.
-            _listOfObjects[i].transform.localScale = Vector3.zero;
+            // Leftover tweens are completed first, so every item then starts hidden at zero scale.
             _listOfObjects[i].transform.DOComplete(false);
+            _listOfObjects[i].transform.localScale = Vector3.zero;
         }
 
         StartCoroutine(IAnimation());

@@ -44,6 +44,8 @@ public class GoogleSpreadSheet : ScriptableObject
         // Fetches lazily so the worksheet list can be printed without first running the other menu
         // item.
         if (_spreadsheet == null) GetSpreadSheet();
+        // GetSpreadSheet has logged why nothing was fetched.
+        if (_spreadsheet == null) return;
         AtomEntryCollection worksheetentries = _spreadsheet.Worksheets.Entries;
 
         foreach (AtomEntry entry in worksheetentries)
@@ -58,7 +60,10 @@ public class GoogleSpreadSheet : ScriptableObject
     {
         //https://developers.google.com/google-apps/spreadsheets/data
         if (_spreadsheet == null) GetSpreadSheet();
-
+        if (_spreadsheet == null)
+        {
+            throw new Exception("Missing Spreadsheet with name " + SpreadSheetName);
+        }
 
         AtomEntryCollection worksheetentries = _spreadsheet.Worksheets.Entries;
 

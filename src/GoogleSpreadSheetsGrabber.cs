@@ -88,6 +88,10 @@ public class GoogleSpreadSheetsGrabber
 
         SpreadsheetsService service = GetService();
         SpreadsheetEntry spreadsheet = GetSpreadSheet(feed, SpreadSheetName);
+        if (spreadsheet == null)
+        {
+            throw new Exception("Missing Spreadsheet with name " + SpreadSheetName);
+        }
 
         AtomEntryCollection worksheetentries = spreadsheet.Worksheets.Entries;
         // Matching is ordinal, so case matters; the first worksheet with that title is used.

@@ -85,7 +85,7 @@ public class HindController : MonoBehaviour
 		}
 	}
 
-	private void OnDestroy()
+	void OnDisable()
 	{
 		_notifiere.OnPlayerShootResult -= OnPlayerShootResult;
 		_notifiere.OnEnemyShipSinked -= EnemyPlayerSink;

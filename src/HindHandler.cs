@@ -10,6 +10,7 @@ public class HindHandler : MonoBehaviour
 {
     public GameObject Cursor;
     private bool _isAnimationShowing;
+    private Sequence _showSequence;
     public Image CursorRender;
 
     private void OnEnable()
@@ -41,7 +42,7 @@ public class HindHandler : MonoBehaviour
         CursorRender.DOKill();
         CursorRender.DOFade(1, 0.1f);
 
-        Sequence sq = DOTween.Sequence();
+        Sequence sq = _showSequence = DOTween.Sequence();
 
         // Panel pops 1.2, 0.9, 1 over 0.9s, and only then does the cursor grow in.
         sq.Append(transform.DOScale(Vector3.one * 1.2f, 0.5f));
@@ -62,6 +63,8 @@ public class HindHandler : MonoBehaviour
         }
 
         _isAnimationShowing = false;
+        // The show sequence has no target, so it is killed by itself.
+        _showSequence.Kill();
         transform.DOKill();
         transform.DOComplete(false);
         Cursor.transform.DOKill();

@@ -73,7 +73,12 @@ public class LanguageMenu : MonoBehaviour
 
     public void RestoreLanguage()
     {
+        // The dropdown goes back first, so its change event also brings the labels back; the
+        // setting is restored and saved, so no save made during the preview keeps it.
+        _langDropdown.value = _langDropdown.options.FindIndex(o => o.text == _oldLanguage);
         _localizationConf.SetLanguage(_oldLanguage);
+        SettingsSystem.Language = _oldLanguage;
+        SettingsSystem.SaveSettings();
         UpdateCanvas();
     }
 

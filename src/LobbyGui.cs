@@ -113,7 +113,7 @@ public class LobbyGui : MonoBehaviour
             // at the end.
             if (_timerScale < 0)
             {
-                i++;
+                i = Mathf.CeilToInt(_Timer);
             }
             else if (m_gameSettings.MaxTimerConnectionWait < _Timer)
             {

@@ -18,6 +18,7 @@ public partial class NetworkPlayer : NetworkBehaviour
 	}
 	private void OnChangeTimer(float time)
 	{
+		m_moveTimer = time;
 		if (base.isLocalPlayer)
 		{
 			NetworkGameManager.Instance.OnPlayerMoveTimerUpdate(time);

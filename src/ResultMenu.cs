@@ -143,14 +143,15 @@ public class ResultMenu : MonoBehaviour
         var variant = ship.VariantNumber;
         var cellId = ship.ship.startCell.Id;
 
-        // Removing inside this forward loop shifts the next item into index i, so it is skipped in
-        // this pass.
+        // Removing inside this forward loop shifts the next item into index i, so i steps back to
+        // look at it too.
         for (int i = 0; i < _battleController.m_enemyShipsLeft.Count; i++)
         {
             ShipKeeper s = _battleController.m_enemyShipsLeft[i];
             if (s.ShipType == type)
             {
                 _battleController.m_enemyShipsLeft.Remove(s);
+                i--;
                 s.VariantNumber = variant;
 
                 foreach (var c in _battleController.m_EnemyBoard.Board)

@@ -66,8 +66,8 @@ public class SettingsMenu : MonoBehaviour
 
     void Start()
     {
-        // Each call also adds a slider listener; SetMusic and SetSound call these again, so
-        // listeners pile up until OnDestroy clears them.
+        // Each call also adds a slider listener, removing it first, so SetMusic and SetSound calling
+        // these again leave one listener each.
         ApplayMusic();
         ApplaySound();
 
@@ -211,6 +211,7 @@ public class SettingsMenu : MonoBehaviour
     {
         if(_musicSlider != null)
         {
+            _musicSlider.onValueChanged.RemoveListener(OnChangeMusicVolume);
             _musicSlider.onValueChanged.AddListener(OnChangeMusicVolume);
         }
 
@@ -228,6 +229,7 @@ public class SettingsMenu : MonoBehaviour
     {
         if (_soundSlider != null)
         {
+            _soundSlider.onValueChanged.RemoveListener(OnChangeSoundVolume);
             _soundSlider.onValueChanged.AddListener(OnChangeSoundVolume);
         }
 

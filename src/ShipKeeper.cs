@@ -163,7 +163,7 @@ public class ShipKeeper : MonoBehaviour
         // Only the animation reference is checked; a ship with an animation must also have a skin.
         if (ship.SpineAnimation != null)
         {
-            ship.SpineSkin.BuildCells(ShipType, m_currentVariant == 0 ? false : true);
+            ship.SpineSkin.BuildCells(ShipType, ship == m_shipVariants[0] ? false : true);
             ship.SpineAnimation.SetTypeOfEyes(ShipType);
         }
     }

@@ -628,17 +628,17 @@ public class ShipPlacer
 			
 			int counter = 40;
 			bool placed = true;
-			while (counter-- > 0)
+			// An empty candidate list ends the tries, and the placement fails.
+			while (counter-- > 0 && cellsLeft.Count > 0)
 			{
 				if(UnityEngine.Random.Range(1, 100) > 50)
 				{
 					shipLargest.NextVariant();
 				}
 				
-				// Random.Range with ints excludes the upper bound, so with Count - 1 the last
-				// candidate cell is never picked. With one candidate this gives Range(0, 0) which
-				// returns 0; with an empty list the index is out of range.
-				CellKeeper tryingPlace = cellsLeft[UnityEngine.Random.Range(0, cellsLeft.Count - 1)].cellKeeper;
+				// Random.Range with ints excludes the upper bound, so Count lets every candidate
+				// cell be picked.
+				CellKeeper tryingPlace = cellsLeft[UnityEngine.Random.Range(0, cellsLeft.Count)].cellKeeper;
 				List<CellKeeper> updatedCells = new List<CellKeeper>();
 				if(TryPlace(tryingPlace, shipLargest, ref updatedCells))
 				{
@@ -745,9 +745,9 @@ public class ShipPlacer
 					}
 					
 					int counter2 = 40;
-					while (counter2-- > 0)
+					while (counter2-- > 0 && borderedCell.Count > 0)
 					{
-						CellKeeper tryingPlace = borderedCell[UnityEngine.Random.Range(0, borderedCell.Count - 1)].cellKeeper;
+						CellKeeper tryingPlace = borderedCell[UnityEngine.Random.Range(0, borderedCell.Count)].cellKeeper;
 						List<CellKeeper> updatedCells2 = new List<CellKeeper>();
 						if(TryPlace(tryingPlace, shipLargest, ref updatedCells2))
 						{
@@ -773,9 +773,9 @@ public class ShipPlacer
 						break;
 					}
 				}
-				else
+				else if (cellsLeft.Count > 0)
 				{
-					CellKeeper tryingPlace = cellsLeft[UnityEngine.Random.Range(0, cellsLeft.Count - 1)].cellKeeper;
+					CellKeeper tryingPlace = cellsLeft[UnityEngine.Random.Range(0, cellsLeft.Count)].cellKeeper;
 					List<CellKeeper> updatedCells = new List<CellKeeper>();
 					if(TryPlace(tryingPlace, shipLargest, ref updatedCells))
 					{

@@ -5,6 +5,7 @@ public class SimpleEyes : MonoBehaviour
 {
     [SerializeField] private Spine.Unity.SkeletonAnimation _eyes;
     [SerializeField] private Animations.Spine.SpineAnimationConfig _animationConfig;
+    private Sequence _sequence;
 
     /// <summary>
     /// Спавнит глаза в позиции pos, начинает играть с задержкой от 0. 
@@ -33,7 +34,10 @@ public class SimpleEyes : MonoBehaviour
             render = objectToAppear.GetComponent<SpriteRenderer>();
         }
 
-        Sequence sequence = DOTween.Sequence();
+        // A play still running is completed first, so it cannot cut the new one short and its
+        // target is shown again.
+        _sequence?.Kill(true);
+        Sequence sequence = _sequence = DOTween.Sequence();
 
         if (render != null)
         { 

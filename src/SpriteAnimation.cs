@@ -150,7 +150,7 @@ public class SpriteAnimation : MonoBehaviour
         while (delata <= Time.deltaTime)
         {
             delata *= 2;
-            power++;
+            power *= 2;
         }
 
         for (var i = 0; i < Sprites.Length; i += power)

@@ -82,6 +82,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OneShotAnimationsPlayToTheirEnd()
+		{
+			StartGame();
+			// the avatar's idle has restarted once; a miss right after it still hands back to idle
+			AvatarHandler avatar = Object.FindObjectsOfType<AvatarHandler>().First(a => a._isMyAvatar);
+			Spine.AnimationState eyes = avatar.gameObject.GetComponentInChildren<Spine.Unity.SkeletonGraphic>().AnimationState;
+			Seconds(2.5f);
+			avatar.PlayMiss();
+			Seconds(1.2f);
+			Assert.Equal("idle", eyes.GetCurrent(0).Animation.Name);
+
+			// a second hit shown while the first is running plays its whole time
+			SimpleEyes hit = Find<SimpleEyes>();
+			Transform eyesOfHit = hit.gameObject.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().transform;
+			hit.Play(Vector3.zero);
+			Seconds(0.5f);
+			hit.Play(Vector3.zero);
+			Seconds(1.4f);
+			Assert.Equal(1f, eyesOfHit.localScale.x, 2);
+		}
+
+		[Fact]
 		public void AutoPlaceFillsTheBoardWithTenShipsThatDoNotTouch()
 		{
 			StartGame();

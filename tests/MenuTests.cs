@@ -26,6 +26,16 @@ namespace Game.Tests
 			Type("mouse PlayButton");
 			Seconds(0.1f);
 			Assert.NotEqual(Vector3.one, GameObject.Find("PlayButton").transform.localScale);
+			// shown again while its slide-in runs, a button still comes to rest in its place
+			RectTransform exit = GameObject.Find("ExitButton").GetComponent<RectTransform>();
+			Vector2 rest = exit.anchoredPosition;
+			exit.gameObject.SetActive(false);
+			exit.gameObject.SetActive(true);
+			Seconds(0.5f);
+			exit.gameObject.SetActive(false);
+			exit.gameObject.SetActive(true);
+			Seconds(1.5f);
+			Assert.Equal(rest, exit.anchoredPosition);
 			Assert.Empty(Errors());
 		}
 
@@ -49,8 +59,14 @@ namespace Game.Tests
 			Type("press SettingsButton");
 			Seconds(1f);
 			Type("dropdown LanguageDropdown russian");
+			Type("press EasyToggle");
 			Type("press BackButton");
 			Seconds(2f);
+			Assert.Contains("[SettingsButton] Settings", Screen());
+			// the preview is not kept by a save made while it was shown
+			PlayerPrefs.Save();
+			Restart();
+			StartToMenu();
 			Assert.Contains("[SettingsButton] Settings", Screen());
 			Type("press SettingsButton");
 			Seconds(1f);

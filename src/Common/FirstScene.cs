@@ -128,7 +128,7 @@ namespace Common
                 SceneManager.LoadSceneAsync(SceneConstsName.MainMenu, LoadSceneMode.Additive);
             // Starting above 0.8 makes the first loading icon appear on the first frame.
             var step = 1f;
-            var index = 0;
+            var index = -1;
 
             while (!asyncLoad.isDone)
             {

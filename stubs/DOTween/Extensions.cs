@@ -20,6 +20,8 @@ namespace DG.Tweening
 	public static class TweenExtensions
 	{
 		public static bool IsPlaying(this Tween t) => !t.killed && !t.complete;
+		// Stops the tween, jumping it to its end first when complete is true.
+		public static void Kill(this Tween t, bool complete = false) { if (complete) t.Complete(); DOTween.Kill(t); }
 	}
 
 	public static class ShortcutExtensions

@@ -12,7 +12,6 @@ namespace com.Graphics.Animations
     public class ShotFire : MonoBehaviour
     {
         [SerializeField] private HitEffectConfig _hitEffectConfig;
-        private GameObject _destroyBullet;
 
         private readonly List<GameObject> _listOfFiredBullets =
             new List<GameObject>();
@@ -36,9 +35,9 @@ namespace com.Graphics.Animations
             HitEffectConfig.Effect effect = null;
             var lastBullet = GetBullet(pos, random,out effect);
 
-            //Events after fire
-            _destroyBullet = Instantiate(effect.Particle);
-            _destroyBullet.SetActive(false);
+            //Events after fire; each shot keeps its own particle
+            var destroyBullet = Instantiate(effect.Particle);
+            destroyBullet.SetActive(false);
 
             var tweenTime = 0.6f;
             var anim = lastBullet.GetComponent<MeshAnimation>();
@@ -73,18 +72,20 @@ namespace com.Graphics.Animations
                         anim.StartPomp(1, true);
                     }
 
+                    // A hit shows no particle, so it goes at once.
+                    Destroy(destroyBullet);
                     callBack.Invoke(lastBullet);
                 }
                 else
                 {
                     // Turns the particle off and on again, so its effects restart from the
                     // beginning at the landing point.
-                    _destroyBullet.gameObject.SetActive(false);
-                    _destroyBullet.gameObject.SetActive(true);
+                    destroyBullet.gameObject.SetActive(false);
+                    destroyBullet.gameObject.SetActive(true);
                     lastBullet.gameObject.SetActive(false);
                     var offcet = Vector3.zero;
-                    _destroyBullet.transform.position = lastBullet.transform.position + offcet;
-                    Destroy(_destroyBullet, 10);
+                    destroyBullet.transform.position = lastBullet.transform.position + offcet;
+                    Destroy(destroyBullet, 10);
                     callBack.Invoke(lastBullet);
                 }
             });
