@@ -124,6 +124,9 @@ public class NetworkGameManager : MonoBehaviour {
         // 49 mean the local player starts: 50 of 99 outcomes.
         var playerFirst = UnityEngine.Random.Range(0, 99) < 50;
         m_localPlayer.SwitchToPlayerMove(playerFirst);
+        // Also kept as the first move itself: right after a scene load the battle controller has not
+        // subscribed yet, so the switch alone would be lost.
+        LocalPlayerFirstMove(playerFirst);
         // The remote side gets the opposite flag, so exactly one player holds the first move.
         m_localNetPlayer.CallCmdSwitchToEnemyTurn(!playerFirst);
         // The local move timer is switched on even when the enemy moves first.
@@ -362,7 +365,9 @@ public class NetworkGameManager : MonoBehaviour {
         // Instance is set again because the copy destroyed in Awake may have run Dispose, which
         // clears it.
         Instance = this;
-        SetFirstTurn();
+        // Only the server draws who moves first; the other side is sent the opposite flag.
+        if (m_localNetPlayer.isServer)
+            SetFirstTurn();
         m_gameSettings.RevengeRestart = false;
     }
 

@@ -119,6 +119,26 @@ namespace Game.Tests
 			}
 			Assert.Equal(ships, HostProcess.Ships(won, "enemy board:", 'X'));
 			Assert.Equal(ships, HostProcess.Ships(bob.Until("You lose", 15f), "your board:", 'X'));
+
+			// after a rematch exactly one side holds the first move: of two shots at once, one lands
+			alice.Type("set GameSettingsSystem NetworkMoveTime 100");
+			bob.Type("set GameSettingsSystem NetworkMoveTime 100");
+			alice.Until("[RematchButton]", 20f);
+			bob.Until("[LoseRematchButton]", 20f);
+			alice.Type("press RematchButton");
+			bob.Type("press LoseRematchButton");
+			foreach (HostProcess p in new[] { alice, bob })
+			{
+				p.Until("[AutoPlaceButton]", 20f);
+				p.Type("press AutoPlaceButton", "wait 0.3", "press StartButton");
+			}
+			HostProcess.Until(20f, (alice, "enemy board:"), (bob, "enemy board:"));
+			Thread.Sleep(1000);
+			alice.Type("click enemy 0 0");
+			bob.Type("click enemy 0 0");
+			Thread.Sleep(2000);
+			string[] boards = HostProcess.Until(5f, (alice, "enemy board:"), (bob, "enemy board:"));
+			Assert.Single(boards, b => HostProcess.Ships(b, "your board:", 'X').Count + HostProcess.Ships(b, "your board:", 'o').Count > 0);
 		}
 
 		/// <summary>Alice shoots at empty cells whenever it is her turn; Bob never shoots, and his third timeout ends the game.</summary>
