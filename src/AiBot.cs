@@ -27,7 +27,7 @@ public class AiBot : BattleController {
     bool m_AiInProgress = false;
     /// <summary>
     /// Outside a local game the bot destroys itself; otherwise it resets both ready flags and
-    /// subscribes to shot, sink and end events, which UnsignedOnFinish removes again.
+    /// subscribes to shot, sink and end events, which UnsubscribeOnFinish removes again.
     /// </summary>
     void Awake() {
         if (m_GameSettings.LocalGame) {
@@ -37,8 +37,8 @@ public class AiBot : BattleController {
             m_battleSystem.EnemyReady = false;
             m_battleSystem.OnPlayerShootResult += ShootResult;
             m_battleSystem.OnEnemyShipSinked += ShipSinkedEvent;
-            m_battleSystem.OnWin += UnsignedOnFinish;
-            m_battleSystem.OnLoose += UnsignedOnFinish;
+            m_battleSystem.OnWin += UnsubscribeOnFinish;
+            m_battleSystem.OnLoose += UnsubscribeOnFinish;
         }
         else
             Destroy(this.gameObject);
@@ -73,11 +73,11 @@ public class AiBot : BattleController {
         m_battleSystem.PlayerReady = true;
     }
 
-    void UnsignedOnFinish() {
+    void UnsubscribeOnFinish() {
         m_battleSystem.OnPlayerShootResult -= ShootResult;
         m_battleSystem.OnEnemyShipSinked -= ShipSinkedEvent;
-        m_battleSystem.OnWin -= UnsignedOnFinish;
-        m_battleSystem.OnLoose -= UnsignedOnFinish;
+        m_battleSystem.OnWin -= UnsubscribeOnFinish;
+        m_battleSystem.OnLoose -= UnsubscribeOnFinish;
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ public class AiBot : BattleController {
     }
 
     /// <summary>
-    /// A sunk ship ends the chase so the next miss does not narrow candidates around its cells.
+    /// A sunk ship ends the chase so the next hit does not narrow candidates around its cells.
     /// </summary>
     void ShipSinkedEvent(int hitCell, List<int> cells, int shipType, int shipVariant, int startCellId) {
         m_lastHitCell = null;
@@ -268,10 +268,10 @@ public class AiBot : BattleController {
         // Without a chase in progress, aim only at free cells where the largest remaining enemy
         // ship could still fit in its current variant or, failing that, the next one.
         if (blindShoot && m_AdvancedFirstShoot && m_enemyShipsLeft.Count > 0) {
-            ShipKeeper shipzToFit = m_enemyShipsLeft[0];
-            foreach (ShipKeeper shipz in m_enemyShipsLeft) {
-                if (shipzToFit.ship.Cells.Count < shipz.ship.Cells.Count) {
-                    shipzToFit = shipz;
+            ShipKeeper shipToFit = m_enemyShipsLeft[0];
+            foreach (ShipKeeper ship in m_enemyShipsLeft) {
+                if (shipToFit.ship.Cells.Count < ship.ship.Cells.Count) {
+                    shipToFit = ship;
                 }
             }
 
@@ -280,13 +280,13 @@ public class AiBot : BattleController {
             foreach (Cell cell in m_EnemyBoard.Board) {
                 if (cell.state == Cell.CELL_STATE.EMPTY) {
                     cksToMove = new List<CellKeeper>();
-                    if (ShipPlacer.TryPlace(cell.cellKeeper, shipzToFit, ref cksToMove, true)) {
+                    if (ShipPlacer.TryPlace(cell.cellKeeper, shipToFit, ref cksToMove, true)) {
                         cellToShoot.Add(cell);
                     } else {
                         // NextVariant changes the ship's variant for every later cell in this loop
                         // too, so the tried orientation alternates as the scan proceeds.
-                        shipzToFit.NextVariant();
-                        if (ShipPlacer.TryPlace(cell.cellKeeper, shipzToFit, ref cksToMove, true)) {
+                        shipToFit.NextVariant();
+                        if (ShipPlacer.TryPlace(cell.cellKeeper, shipToFit, ref cksToMove, true)) {
                             cellToShoot.Add(cell);
                         }
                     }
@@ -355,8 +355,8 @@ public class AiBot : BattleController {
                     cellToShoot.Add(c);
             }
             if (cellToShoot.Count > 0) {
-                Cell targer = GetCellWithFreeBorders(cellToShoot);
-                this.FireTo(targer.cellKeeper);
+                Cell target = GetCellWithFreeBorders(cellToShoot);
+                this.FireTo(target.cellKeeper);
             }
         }
         m_AiInProgress = false;
@@ -374,11 +374,11 @@ public class AiBot : BattleController {
 
         if (m_ShootWithFreeBorders) {
             for (int i = 0; i < sourceCells.Count; i++) {
-                Cell cellz = sourceCells[i];
-                for (int j = 0; j < cellz.BorderCell.Length; j++) {
-                    if (cellz.BorderCell[j] != null && cellz.BorderCell[j].state != Cell.CELL_STATE.EMPTY)
+                Cell cell = sourceCells[i];
+                for (int j = 0; j < cell.BorderCell.Length; j++) {
+                    if (cell.BorderCell[j] != null && cell.BorderCell[j].state != Cell.CELL_STATE.EMPTY)
                         continue;
-                    freeBorder.Add(cellz);
+                    freeBorder.Add(cell);
                     break;
                 }
             }
@@ -404,10 +404,10 @@ public class AiBot : BattleController {
         Cell targetCell = null;
         List<Cell> edgeBorderCell = new List<Cell>();
         for (int i = 0; i < sourceCells.Count; i++) {
-            Cell cellz = sourceCells[i];
-            for (int j = 0; j < cellz.BorderCell.Length; j++) {
-                if (cellz.BorderCell[j] == null) {
-                    edgeBorderCell.Add(cellz);
+            Cell cell = sourceCells[i];
+            for (int j = 0; j < cell.BorderCell.Length; j++) {
+                if (cell.BorderCell[j] == null) {
+                    edgeBorderCell.Add(cell);
                     break;
                 }
             }

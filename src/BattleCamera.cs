@@ -415,11 +415,11 @@ public class BattleCamera : MonoBehaviour
         return result;
     }
 
-    void WaitForMove(Vector3 posX, float flyTime)
+    void WaitForMove(Vector3 targetPos, float flyTime)
     {
         // Only X is compared. Within 0.2 units on X counts as arrived, and CameraReady fires at
         // once with no tween, even if Y or Z differ.
-        if (Mathf.Abs(posX.x - transform.position.x) < 0.2f)
+        if (Mathf.Abs(targetPos.x - transform.position.x) < 0.2f)
         {
             m_battleSystem.CameraReady();
         }
@@ -427,14 +427,14 @@ public class BattleCamera : MonoBehaviour
         {
             // CameraReady is signalled when the tween completes. A DOKill(true) finishes the tween
             // early but still fires it.
-            transform.DOMove(posX, flyTime).SetEase(Ease.InOutSine).OnComplete(() =>
+            transform.DOMove(targetPos, flyTime).SetEase(Ease.InOutSine).OnComplete(() =>
             {
                 m_battleSystem.CameraReady();
             });
         }
     }
 
-    Vector3 v = Vector3.one;
+    Vector3 m_velocity = Vector3.one;
 
     void FixedUpdate2()
     {
@@ -443,9 +443,7 @@ public class BattleCamera : MonoBehaviour
             m_flyTyme -= Time.fixedDeltaTime;
             if (m_flyTyme < m_gameSettings.FlyTimeToAnimationPos)
             {
-                var p = Vector3.SmoothDamp(m_currentPosition, m_targetPosition, ref v, 0.1f, 100, Time.fixedDeltaTime);
-
-                transform.position = (Vector3)p;
+                transform.position = Vector3.SmoothDamp(m_currentPosition, m_targetPosition, ref m_velocity, 0.1f, 100, Time.fixedDeltaTime);
             }
         }
     }

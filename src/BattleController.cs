@@ -139,7 +139,7 @@ public class BattleController : MonoBehaviour
 		}
 	}
 
-	IEnumerator I_Temp()
+	IEnumerator I_RevealShipsAndLose()
 	{
 		if (!ShowAnimations)
 		{
@@ -290,7 +290,7 @@ public class BattleController : MonoBehaviour
 			return;
 		}
 		RaycastHit hit;
-		Ray f;
+		Ray ray;
 
 		if (m_state == BATTLE_CONTROLLER_STATE.PLAYER_SHOOT)
 		{
@@ -303,8 +303,8 @@ public class BattleController : MonoBehaviour
 		{
 			if (Input.GetMouseButtonDown(0))
 			{
-				f = Camera.main.ScreenPointToRay(Input.mousePosition);
-				if (Physics.Raycast(f, out hit))
+				ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+				if (Physics.Raycast(ray, out hit))
 				{
 
 					ShipKeeper shp = hit.transform.gameObject.GetComponent<ShipKeeper>();
@@ -457,7 +457,7 @@ public class BattleController : MonoBehaviour
 		}
 
 
-		GameObject box = (GameObject) Instantiate(shipBox, herePos, Quaternion.identity);
+		GameObject box = Instantiate(shipBox, herePos, Quaternion.identity);
 		ShipKeeper[] ships = box.GetComponentsInChildren<ShipKeeper>();
 
 		foreach (ShipKeeper sk in ships)
@@ -560,10 +560,10 @@ public class BattleController : MonoBehaviour
 	/// </summary>
 	protected virtual void PlayerTurnFinish()
 	{
-		bool wait = m_enemyBattleSystem.PlayerState == BATTLE_CONTROLLER_STATE.ENEMY_TURN_FINISHED;
+		bool enemyFinished = m_enemyBattleSystem.PlayerState == BATTLE_CONTROLLER_STATE.ENEMY_TURN_FINISHED;
 
 		State = BATTLE_CONTROLLER_STATE.PLAYER_TURN_FINISHED;
-		if (wait)
+		if (enemyFinished)
 		{
 			MusicManager.Instance.PlaySound(SoundType.CameraToEnemyFly);
 			MoveToWatchEnemyMovePos();
@@ -629,11 +629,11 @@ public class BattleController : MonoBehaviour
 	/// </summary>
 	protected virtual void EnemyTurnFinish() 
 	{
-		bool wait = m_enemyBattleSystem.PlayerState == BATTLE_CONTROLLER_STATE.PLAYER_TURN_FINISHED;
+		bool enemyFinished = m_enemyBattleSystem.PlayerState == BATTLE_CONTROLLER_STATE.PLAYER_TURN_FINISHED;
 
 
 		State = BATTLE_CONTROLLER_STATE.ENEMY_TURN_FINISHED;
-		if (wait)
+		if (enemyFinished)
 		{
 			MusicManager.Instance.PlaySound(SoundType.CameraToPlayerFly);
 
@@ -745,7 +745,7 @@ public class BattleController : MonoBehaviour
 	/// </summary>
 	CellHitResult m_shootResult = new CellHitResult(-1, SHOOT_RESULT.MISS);
 
-	void ShowShootAnimation(SHOOT_RESULT result, bool isSkink = false)
+	void ShowShootAnimation(SHOOT_RESULT result, bool isSink = false)
 	{
 		// The result is consumed here, so a later camera callback cannot replay this shot; a
 		// subsequent sink sets -1 again on its own.
@@ -761,7 +761,7 @@ public class BattleController : MonoBehaviour
 				m_CellWaitResultAnimation.m_cell.state = Cell.CELL_STATE.HIT;
 
 				m_CellWaitResultAnimation.SetVisualEffect(CellKeeper.VISUAL_EFFECT.HIT);
-				ExplodeCell(m_CellWaitResultAnimation, result, true, true, isSkink);
+				ExplodeCell(m_CellWaitResultAnimation, result, true, true, isSink);
 				
 				m_turnFinish = false;
 				m_CellWaitResultAnimation = null;
@@ -808,7 +808,6 @@ public class BattleController : MonoBehaviour
 		m_turnFinish = false;
 		m_CellWaitResultAnimation = null;
 		
-		List<int> cells = ship.cells;
 		int shipType = ship.shipType;
 		int shipVariant = ship.shipVariant;
 		int startCellId = ship.startCellId;
@@ -873,18 +872,18 @@ public class BattleController : MonoBehaviour
 			WaitAnimation(AnimationConsts.EnemySink, true);
 	}
 
-	IEnumerator IShowEnemyShip(CellKeeper uc)
+	IEnumerator IShowEnemyShip(CellKeeper ck)
 	{			
-		uc.m_cell.ship.shipKeeper.BlowConfitie();
+		ck.m_cell.ship.shipKeeper.BlowConfitie();
 		yield return new WaitForSeconds(0.3f);
 
-		Vector3 pos = uc.m_cell.ship.transform.position;
-		uc.m_cell.ship.transform.position = new Vector3(pos.x, pos.y, -3f);
+		Vector3 pos = ck.m_cell.ship.transform.position;
+		ck.m_cell.ship.transform.position = new Vector3(pos.x, pos.y, -3f);
 
-		uc.m_cell.ship.SpineAnimation.PlayMiss();
+		ck.m_cell.ship.SpineAnimation.PlayMiss();
 	}
 
-	void ExplodeCell(CellKeeper ck, SHOOT_RESULT result, bool isOnEnemyBoard, bool withPartcile = false, bool isSkink = false)
+	void ExplodeCell(CellKeeper ck, SHOOT_RESULT result, bool isOnEnemyBoard, bool withPartcile = false, bool isSink = false)
 	{
 		if (result == SHOOT_RESULT.HIT)
 		{	
@@ -920,34 +919,34 @@ public class BattleController : MonoBehaviour
 								{
 									MusicManager.Instance.PlaySound(SoundType.HitPancake);
 								}
-								else if (isSkink)
+								else if (isSink)
 									MusicManager.Instance.PlayUnitDead(ship.Cells.Count.ToString());
 								else
 									MusicManager.Instance.PlayUnitHit(ship.Cells.Count.ToString());
 							}
 
-						Vector3 targetUnscrwd = bullet.transform.position - ship.SpineAnimation.GetSpineBody().position;
+						Vector3 offset = bullet.transform.position - ship.SpineAnimation.GetSpineBody().position;
 						// For non-zero ship variants, vertical offset is dropped so the bullet
 						// follows the bone horizontally.
 						if (ship.shipKeeper.VariantNumber != 0)
-							targetUnscrwd.y = 0;
+							offset.y = 0;
 
 						SpriteAnimation bulletAnimation = bullet.GetComponent<SpriteAnimation>();
 						if (bulletAnimation != null)
 						{
 							bulletAnimation.MoveAlongTheBone(ship.SpineAnimation.GetMovingBone(),
-								ship.SpineAnimation.GetSpineBody(), targetUnscrwd);
+								ship.SpineAnimation.GetSpineBody(), offset);
 								
 							bulletAnimation.SetFromRandomSprites();
 						}
 						else {
 							MeshAnimation ma = bullet.GetComponent<MeshAnimation>();
 							ma.MoveAlongTheBone(ship.SpineAnimation.GetMovingBone(),
-								ship.SpineAnimation.GetSpineBody(), targetUnscrwd);
+								ship.SpineAnimation.GetSpineBody(), offset);
 							ma.SetFromRandomSprites();
 						}
 					}
-					else if (State == BATTLE_CONTROLLER_STATE.PLAY_SHOOT_ANIMATION && !isSkink && withPartcile) {
+					else if (State == BATTLE_CONTROLLER_STATE.PLAY_SHOOT_ANIMATION && !isSink && withPartcile) {
 							if(GetType() != typeof(AiBot))
 							{
 								if (State == BATTLE_CONTROLLER_STATE.PLAY_SHOOT_ANIMATION)
@@ -1024,8 +1023,7 @@ public class BattleController : MonoBehaviour
 
 						if (ships.Count > 1)
 						{
-							int num = UnityEngine.Random.Range(0, 100);
-							if (num < 50)
+							if (UnityEngine.Random.Range(0, 100) < 50)
 							{
 								MusicManager.Instance.PlaySound(SoundType.EnemyClose2);
 							}
@@ -1171,18 +1169,17 @@ public class BattleController : MonoBehaviour
 
 		_lastEnemyShoot = cellId;
 
-		Cell[] myShipCells = m_PlayerBoard.Board;
-		foreach(Cell ck in myShipCells)
+		foreach(Cell cell in m_PlayerBoard.Board)
 		{
-			if (ck.Id == cellId)
+			if (cell.Id == cellId)
 			{
-				if (ck.ship != null)
+				if (cell.ship != null)
 				{
-					ck.state = Cell.CELL_STATE.HIT;
+					cell.state = Cell.CELL_STATE.HIT;
 					// The ship counts as sunk only when every one of its cells is in HIT,
 					// including the cell just marked above.
 					bool sunked = true;
-					foreach(Cell c in ck.ship.Cells)
+					foreach(Cell c in cell.ship.Cells)
 					{
 						if(c.cellKeeper.m_cell.state != Cell.CELL_STATE.HIT)
 						{
@@ -1192,12 +1189,12 @@ public class BattleController : MonoBehaviour
 					}
 
 					if (sunked)
-						MyShipSinked(cellId, ck.ship.shipKeeper);
+						MyShipSinked(cellId, cell.ship.shipKeeper);
 					else
-						MyShipHit(ck.cellKeeper);
+						MyShipHit(cell.cellKeeper);
 				}
 				else {
-					EnemyMiss(ck.cellKeeper);
+					EnemyMiss(cell.cellKeeper);
 				}
 
 				break;
@@ -1273,7 +1270,7 @@ public class BattleController : MonoBehaviour
 	void ShowMyShipSinkingAnimation(ShipKeeper ship)
 	{
 		m_mySinkedShip = null;
-		// Only cells still EMTY get the sink explosion; cells already hit were animated by earlier
+		// Only cells still EMPTY get the sink explosion; cells already hit were animated by earlier
 		// shots.
 		foreach (Cell c in ship.ship.Cells)
 		{
@@ -1341,13 +1338,13 @@ public class BattleController : MonoBehaviour
 		if (m_battleSystem.PlayerLost || m_GameSettings.GameFinish)
 			return;
 
-		int play = Mathf.FloorToInt(time);
-		if (play < 0)
-			play = 0;
+		int secondsLeft = Mathf.FloorToInt(time);
+		if (secondsLeft < 0)
+			secondsLeft = 0;
 
 		if (EnemyAvatar != null)
 		{
-			EnemyAvatar.UpdateTime(play);
+			EnemyAvatar.UpdateTime(secondsLeft);
 		}
 
 		// A timer at or near zero ends the player's move. Only an expired PLAYER_SHOOT counts as a
@@ -1414,13 +1411,13 @@ public class BattleController : MonoBehaviour
 		if (m_battleSystem.PlayerLost || m_GameSettings.GameFinish)
 			return;
 
-		int play = Mathf.FloorToInt(time);
-		if (play < 0)
-			play = 0;
+		int secondsLeft = Mathf.FloorToInt(time);
+		if (secondsLeft < 0)
+			secondsLeft = 0;
 
 		if (PlayerAvatar != null)
 		{
-			PlayerAvatar.UpdateTime(play);
+			PlayerAvatar.UpdateTime(secondsLeft);
 		}
 
 		if (time <= 0.01f)

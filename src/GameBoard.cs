@@ -94,7 +94,7 @@ public class GameBoard : MonoBehaviour
 				{
 					Cell newCell = new Cell(i, j);
 					m_board[i, j] = newCell;
-					GameObject cell = (GameObject)Instantiate(m_cellPrefab);
+					GameObject cell = Instantiate(m_cellPrefab);
 					cell.transform.parent = transform;
 					cell.transform.localPosition = new Vector3(i, j, 0);
 					CellKeeper cell_keeper = cell.GetComponent<CellKeeper>();
