@@ -133,9 +133,9 @@ public class NetworkGameManager : MonoBehaviour {
         PlayerMoveTimerStart(true, 30.0f);
     }
 
-    public void LocalPlayerFirstMove(bool firesMove)
+    public void LocalPlayerFirstMove(bool firstMove)
     {
-        m_localPlayer.FirstMove = firesMove;
+        m_localPlayer.FirstMove = firstMove;
     }
 
     public void OnPlayerReady()

@@ -105,7 +105,7 @@ public class ShipKeeper : MonoBehaviour
         m_shipVariants[1].gameObject.SetActive(true);
 
         m_shipVariants[0].SpineSkin.BuildCells(ShipType, false);
-        // The second variant is built with the flag set, matching SetActiveShitVariant, which
+        // The second variant is built with the flag set, matching SetActiveShipVariant, which
         // passes true for any variant other than 0.
         m_shipVariants[1].SpineSkin.BuildCells(ShipType,true);
 
@@ -147,16 +147,16 @@ public class ShipKeeper : MonoBehaviour
         {
             if (i == m_currentVariant)
             {
-                SetActiveShitVariant(true, m_shipVariants[i]);
+                SetActiveShipVariant(true, m_shipVariants[i]);
             }
             else
             {
-                SetActiveShitVariant(false, m_shipVariants[i]);
+                SetActiveShipVariant(false, m_shipVariants[i]);
             }
         }
     }
 
-    private void SetActiveShitVariant(bool val, Ship ship)
+    private void SetActiveShipVariant(bool val, Ship ship)
     {
         ship.gameObject.SetActive(val);
 
@@ -182,8 +182,8 @@ public class ShipKeeper : MonoBehaviour
         // Spawns one confetti effect at each cell of the current variant.
         for (int i = 0; i < cells.Count; i++)
         {
-            GameObject s = Instantiate(pack.ConfitieEffect);
-            s.transform.position =  cells[i].cellKeeper.transform.position;
+            GameObject confetti = Instantiate(pack.ConfitieEffect);
+            confetti.transform.position =  cells[i].cellKeeper.transform.position;
         }
     }
 

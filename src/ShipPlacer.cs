@@ -50,15 +50,13 @@ public class ShipPlacer
 		}
 		// The ship box is cloned at the start marker, or the origin if there is none; each ship's
 		// spawn position and variant is stored as its home for failed drops.
-		this.m_shipBox = (GameObject)Instantiate(m_shipNotifier.m_ShipPack.m_ShipBox, vec, m_shipNotifier.m_ShipPack.m_ShipBox.transform.rotation);
+		this.m_shipBox = Instantiate(m_shipNotifier.m_ShipPack.m_ShipBox, vec, m_shipNotifier.m_ShipPack.m_ShipBox.transform.rotation);
 
 		_ships = m_shipBox.GetComponentsInChildren<ShipKeeper>();
 		_boardSprite = m_shipBox.GetComponentInChildren<BoxCollider>().gameObject;
 
 		foreach (ShipKeeper shipKeeper in _ships)
 		{
-			Vector3 vec2 = vec;
-
 			shipKeeper.m_shipNotifier = m_shipNotifier;
             m_shipNotifier.AddShip(shipKeeper);
 
@@ -378,8 +376,8 @@ public class ShipPlacer
     void RotateShip()
     {
         // Press time in seconds compared with shortKlickTime.
-        float f = (float)((System.DateTime.Now - m_clickTime).TotalMilliseconds) / 1000.0f;
-        if(f < m_gameSettings.shortKlickTime && m_draggedShip != null)
+        float pressSeconds = (float)((System.DateTime.Now - m_clickTime).TotalMilliseconds) / 1000.0f;
+        if(pressSeconds < m_gameSettings.shortKlickTime && m_draggedShip != null)
         {
             RotateShipCmd();
         }
@@ -627,7 +625,7 @@ public class ShipPlacer
 			}
 			
 			int counter = 40;
-			bool placed = true;
+			bool notPlaced = true;
 			// An empty candidate list ends the tries, and the placement fails.
 			while (counter-- > 0 && cellsLeft.Count > 0)
 			{
@@ -648,14 +646,12 @@ public class ShipPlacer
 					{
 						RemoveUsedAndDorderCellsFromList(cellsLeft, cellKeeper.m_cell);
 					}
-					// Here placed means "still not placed"; false ends the retry loop as a
-					// success.
-					placed = false;
+					notPlaced = false;
 					break;
 				}
 			}
 			// if can not place
-			if(placed)
+			if(notPlaced)
 			{
 				return false;
 			}
@@ -721,7 +717,7 @@ public class ShipPlacer
 			}
 			
 			int counter = 40;
-			bool placed = true;
+			bool notPlaced = true;
 			while (counter-- > 0)
 			{
 				if(UnityEngine.Random.Range(1, 100) > 50)
@@ -762,13 +758,13 @@ public class ShipPlacer
 								RemoveUsedAndDorderCellsFromList(freeCellsLeftTop, cellKeeper.m_cell);
 								RemoveUsedAndDorderCellsFromList(freeCellsLeftBottom, cellKeeper.m_cell);
 							}
-							placed = false;
+							notPlaced = false;
 							break;
 						}
 					}
 					// Leaves the outer retry loop after an edge placement; on failure the outer
 					// loop simply tries again.
-					if(!placed)
+					if(!notPlaced)
 					{
 						break;
 					}
@@ -795,13 +791,13 @@ public class ShipPlacer
 								}
 							}
 						}
-						placed = false;
+						notPlaced = false;
 						break;
 					}
 				}
 			}
 			// if can not place
-			if(placed)
+			if(notPlaced)
 			{
 				return false;
 			}
@@ -886,7 +882,7 @@ public class ShipPlacer
 	/// Flood-fills the ship's own cell template from its start cell, mapping each template cell
 	/// onto the board cell in the same direction from the board cell already matched. Returns false
 	/// if any part falls off the board, lands on or next to another ship, or, with
-	/// checkShottedCell, on a cell whose state is not NONE. Side effect: every template cell's
+	/// checkShottedCell, on a cell whose state is not EMPTY. Side effect: every template cell's
 	/// cellKeeper is overwritten, so a failed try still leaves the ship pointing at board cells.
 	/// </summary>
 	public static bool TryPlace(CellKeeper ck, ShipKeeper shipkeeper, ref List<CellKeeper> updatedCells, bool checkShottedCell = false)

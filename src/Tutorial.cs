@@ -197,9 +197,9 @@ public class Tutorial : MonoBehaviour
         }
     }
 
-    private void SetEnableTarget(bool var)
+    private void SetEnableTarget(bool enable)
     {
-        _targetToDrag.ship.GetComponent<CapsuleCollider>().enabled = var;
+        _targetToDrag.ship.GetComponent<CapsuleCollider>().enabled = enable;
     }
 
     private void ClearBoard()

@@ -67,7 +67,7 @@ namespace Systems
             _gameSettings = _battleController.m_GameSettings;
 
             _notifiere.OnPlayerShootResult += OnPlayerShootResult;
-            _notifiere.OnEnemyShipSinked += OnPlayerShipSinked;
+            _notifiere.OnEnemyShipSinked += OnEnemyShipSinked;
             _notifiere.OnWin += OnWin;
             _notifiere.OnLoose += OnLoose;
 
@@ -209,7 +209,7 @@ namespace Systems
         private void OnDestroy()
         {
             _notifiere.OnPlayerShootResult -= OnPlayerShootResult;
-            _notifiere.OnEnemyShipSinked -= OnPlayerShipSinked;
+            _notifiere.OnEnemyShipSinked -= OnEnemyShipSinked;
             _notifiere.OnWin -= OnWin;
              _notifiere.OnLoose -= OnLoose;
         }
@@ -270,7 +270,7 @@ namespace Systems
         /// Subscribed to OnEnemyShipSinked: scores the enemy ship the player just sank. Ship types
         /// outside 1 to 4 add nothing.
         /// </summary>
-        void OnPlayerShipSinked(int cellId, List<int> cells, int shiptype, int shipvariant, int startcellid)
+        void OnEnemyShipSinked(int cellId, List<int> cells, int shiptype, int shipvariant, int startcellid)
         {
             Vector3 pos = GetCellPos(cellId);
             if (!_gameSettings.GameFinish)

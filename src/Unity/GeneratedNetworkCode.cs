@@ -18,18 +18,17 @@ namespace Unity
 		/// </summary>
 		public static int[] _ReadArrayInt32_None(NetworkReader reader)
 		{
-			ushort num = reader.ReadUInt16();
-			if (num == 0)
+			ushort count = reader.ReadUInt16();
+			if (count == 0)
 			{
 				return new int[0];
 			}
-			int[] array = new int[(int)num];
-			for (int i = 0; i < num; i++)
+			int[] array = new int[count];
+			for (int i = 0; i < count; i++)
 			{
-				ref int ptr = ref array[i];
 				// The uint round trip keeps negative values intact, since the writers cast them to
 				// uint unchanged.
-				ptr = (int)reader.ReadPackedUInt32();
+				array[i] = (int)reader.ReadPackedUInt32();
 			}
 			return array;
 		}
@@ -43,11 +42,10 @@ namespace Unity
 				writer.Write((ushort)0);
 				return;
 			}
-			ushort num = (ushort)value.Length;
-			writer.Write(num);
-			for (ushort num2 = 0; num2 < value.Length; num2 += 1)
+			writer.Write((ushort)value.Length);
+			for (ushort i = 0; i < value.Length; i += 1)
 			{
-				writer.WritePackedUInt32((uint)value[(int)num2]);
+				writer.WritePackedUInt32((uint)value[i]);
 			}
 		}
 
@@ -61,11 +59,10 @@ namespace Unity
 				writer.Write((ushort)0);
 				return;
 			}
-			ushort num = (ushort)value.Length;
-			writer.Write(num);
-			for (ushort num2 = 0; num2 < value.Length; num2 += 1)
+			writer.Write((ushort)value.Length);
+			for (ushort i = 0; i < value.Length; i += 1)
 			{
-				writer.WritePackedUInt32((uint)value[(int)num2]);
+				writer.WritePackedUInt32((uint)value[i]);
 			}
 		}
 
@@ -76,11 +73,10 @@ namespace Unity
 				writer.Write((ushort)0);
 				return;
 			}
-			ushort num = (ushort)value.Length;
-			writer.Write(num);
-			for (ushort num2 = 0; num2 < value.Length; num2 += 1)
+			writer.Write((ushort)value.Length);
+			for (ushort i = 0; i < value.Length; i += 1)
 			{
-				writer.WritePackedUInt32((uint)value[(int)num2]);
+				writer.WritePackedUInt32((uint)value[i]);
 			}
 		}
 
@@ -91,11 +87,10 @@ namespace Unity
 				writer.Write((ushort)0);
 				return;
 			}
-			ushort num = (ushort)value.Length;
-			writer.Write(num);
-			for (ushort num2 = 0; num2 < value.Length; num2 += 1)
+			writer.Write((ushort)value.Length);
+			for (ushort i = 0; i < value.Length; i += 1)
 			{
-				writer.WritePackedUInt32((uint)value[(int)num2]);
+				writer.WritePackedUInt32((uint)value[i]);
 			}
 		}
 	}
