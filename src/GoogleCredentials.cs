@@ -33,7 +33,7 @@ public class GoogleCredentials : ScriptableObject
     /// </summary>
     public class DumbSecurityCertificatePolicy
     {
-        private static RemoteCertificateValidationCallback cf = Validator;
+        private static RemoteCertificateValidationCallback validationCallback = Validator;
 
         public DumbSecurityCertificatePolicy()
         {
@@ -50,7 +50,7 @@ public class GoogleCredentials : ScriptableObject
         {
             // ServicePointManager is process-wide, so this replaces any earlier callback for every
             // request; assigning it again on each call has no further effect.
-            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)Validator;
+            ServicePointManager.ServerCertificateValidationCallback = Validator;
         }
     }
 

@@ -83,9 +83,7 @@ public class GoogleSpreadSheet : ScriptableObject
         SpreadsheetsService service = GetService();
         ListQuery query = new ListQuery(link.HRef.ToString());
 
-        ListFeed listFeed = service.Query(query);
-
-        return listFeed;
+        return service.Query(query);
     }
 
     private SpreadsheetsService GetService()
@@ -114,7 +112,6 @@ public class GoogleSpreadSheet : ScriptableObject
 
         string authorizationUrl = OAuthUtil.CreateOAuth2AuthorizationUrl(parameters);
 
-        var factory = new GOAuth2RequestFactory("spreadsheet", "MySpreadsheetIntegration-v1", parameters);
-        return factory;
+        return new GOAuth2RequestFactory("spreadsheet", "MySpreadsheetIntegration-v1", parameters);
     }
 }

@@ -37,8 +37,7 @@ public class GoogleSpreadSheetsGrabber
 
         string authorizationUrl = OAuthUtil.CreateOAuth2AuthorizationUrl(parameters);
 
-        var factory = new GOAuth2RequestFactory("spreadsheet", "MySpreadsheetIntegration-v1", parameters);
-        return factory;
+        return new GOAuth2RequestFactory("spreadsheet", "MySpreadsheetIntegration-v1", parameters);
     }
 
     private SpreadsheetsService GetService()
@@ -55,8 +54,7 @@ public class GoogleSpreadSheetsGrabber
 
     private SpreadsheetFeed RequestAllSpreadSheets(SpreadsheetsService service, SpreadsheetQuery getSpreadsheetsQuery)
     {
-        var spreadsheetFeed = service.Query(getSpreadsheetsQuery);
-        return spreadsheetFeed;
+        return service.Query(getSpreadsheetsQuery);
     }
 
     public SpreadsheetFeed GetAllSpreadSheets()
@@ -108,9 +106,7 @@ public class GoogleSpreadSheetsGrabber
         // The query targets the worksheet's list feed, which returns its rows.
         ListQuery query = new ListQuery(link.HRef.ToString());
 
-        ListFeed listFeed = service.Query(query);
-
-        return listFeed;
+        return service.Query(query);
 
     }
 

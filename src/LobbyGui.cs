@@ -107,13 +107,13 @@ public class LobbyGui : MonoBehaviour
             if (_Timer < float.NaN)
                 _Timer = 0f;
 
-            int i = (int)_Timer;
+            int shownSeconds = (int)_Timer;
 
             // Counting down, the shown number is rounded up: 2.3 s left shows 3 and reaches 0 only
             // at the end.
             if (_timerScale < 0)
             {
-                i = Mathf.CeilToInt(_Timer);
+                shownSeconds = Mathf.CeilToInt(_Timer);
             }
             else if (m_gameSettings.MaxTimerConnectionWait < _Timer)
             {
@@ -124,10 +124,10 @@ public class LobbyGui : MonoBehaviour
 
             // The countdown can go below zero before the match starts; the display is clamped at
             // 0.
-            if (i < 0)
-                i = 0;
+            if (shownSeconds < 0)
+                shownSeconds = 0;
 
-            _WaitTimerText.text = i.ToString();
+            _WaitTimerText.text = shownSeconds.ToString();
         }
     }
 
@@ -204,7 +204,7 @@ public class LobbyGui : MonoBehaviour
         ShowWaitPanel(show);
     }
 
-    private void OnErrorDisconnect(string s)
+    private void OnErrorDisconnect(string message)
     {
         _timerScale = 0;
         _Timer = 0f;

@@ -29,16 +29,16 @@ public class ResolutionMenu : MonoBehaviour
         // maxAspect is 16.1 / 9, about 1.789, so a 16:9 mode (1.778) passes; 16:10 (1.6) passes
         // the lower bound of 1.59.
         const float maxAspect_w = 16.1f;
-        const float minAspect_h = 9;
+        const float maxAspect_h = 9;
         const float minAspect = 1.59f;
-        const float maxAspect = maxAspect_w / minAspect_h;
+        const float maxAspect = maxAspect_w / maxAspect_h;
         
         List<string> optionsList = new List<string>();
         foreach (Resolution item in resolutions)
         {
             if (item.width > 800)
             {
-                float aspect = (float)item.width / (float)item.height;
+                float aspect = (float)item.width / item.height;
 
                 if (aspect >= minAspect && aspect <= maxAspect)
                 {

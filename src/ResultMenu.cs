@@ -147,23 +147,23 @@ public class ResultMenu : MonoBehaviour
         // look at it too.
         for (int i = 0; i < _battleController.m_enemyShipsLeft.Count; i++)
         {
-            ShipKeeper s = _battleController.m_enemyShipsLeft[i];
-            if (s.ShipType == type)
+            ShipKeeper enemyShip = _battleController.m_enemyShipsLeft[i];
+            if (enemyShip.ShipType == type)
             {
-                _battleController.m_enemyShipsLeft.Remove(s);
+                _battleController.m_enemyShipsLeft.Remove(enemyShip);
                 i--;
-                s.VariantNumber = variant;
+                enemyShip.VariantNumber = variant;
 
-                foreach (var c in _battleController.m_EnemyBoard.Board)
+                foreach (var cell in _battleController.m_EnemyBoard.Board)
                 {
-                    if (c.Id == cellId)
+                    if (cell.Id == cellId)
                     {
                         // TryPlace fills this list by reference; a fresh list per cell keeps
                         // results from mixing.
-                        var l = new System.Collections.Generic.List<CellKeeper>();
-                        if (ShipPlacer.TryPlace(c.cellKeeper, s, ref l,false))
+                        var updatedCells = new System.Collections.Generic.List<CellKeeper>();
+                        if (ShipPlacer.TryPlace(cell.cellKeeper, enemyShip, ref updatedCells,false))
                         {
-                            ShipPlacer.ShipTakePlace(s, true);
+                            ShipPlacer.ShipTakePlace(enemyShip, true);
                         }
                     }
                 }

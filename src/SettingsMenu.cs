@@ -285,7 +285,7 @@ public class SettingsMenu : MonoBehaviour
     {
         // Assumes UserInfo.SkinID is within SpineAnimationSettings; an out-of-range saved id
         // throws here.
-        string s = _animationConfig.SpineAnimationSettings[UserInfo.SkinID].Eyes.AnimationSkinName;
+        string skinName = _animationConfig.SpineAnimationSettings[UserInfo.SkinID].Eyes.AnimationSkinName;
         string anim = _animationConfig.SpineAnimationSettings[UserInfo.SkinID].Eyes.States.Idle;
 
         _eyes.startingAnimation = anim;
@@ -293,7 +293,7 @@ public class SettingsMenu : MonoBehaviour
 
         // Slots are reset to the setup pose after the skin change so attachments from the old skin
         // are not left showing.
-        _eyes.Skeleton.SetSkin(s);
+        _eyes.Skeleton.SetSkin(skinName);
         _eyes.Skeleton.SetSlotsToSetupPose();
     }
 

@@ -15,10 +15,10 @@ public class SteamInvitationHandler : MonoBehaviour {
     /// Stores the invite argument and switches to online play before leaving, so the lobby scene
     /// reads them after the scene change.
     /// </summary>
-    private void OnAcceptInvite(string obj) {
-        m_gameSettings.SteamArgs = obj;
+    private void OnAcceptInvite(string steamArgs) {
+        m_gameSettings.SteamArgs = steamArgs;
         m_gameSettings.LocalGame = false;
-        Debug.LogError("SteamInvite " + obj);
+        Debug.LogError("SteamInvite " + steamArgs);
         // Cancels the lobby notifier before the scene switch.
         m_lobbyNotifier.Cancel();
         SceneManager.LoadScene(SceneConstsName.GoToNetworkScene);

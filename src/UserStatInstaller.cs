@@ -31,11 +31,11 @@ public class UserStatInstaller : MonoInstaller<UserStatInstaller>
     {
         // Mobile builds use the mobile stats data, the PC build the Steam data.
 #if UNITY_ANDROID || UNITY_IOS
-        IUserStatsData statsConfig = _statsMOblie;
+        IUserStatsData statsData = _statsMOblie;
 #else
-        IUserStatsData statsConfig = _statsSteam;
+        IUserStatsData statsData = _statsSteam;
 #endif
-        UserStatsHandler score = new UserStatsHandler(_scoreConfig, _goldConfig, _winLoseInRowConfig, statsConfig);
-        Container.Bind<UserStatsHandler>().FromInstance(score).AsSingle();
+        UserStatsHandler userStatsHandler = new UserStatsHandler(_scoreConfig, _goldConfig, _winLoseInRowConfig, statsData);
+        Container.Bind<UserStatsHandler>().FromInstance(userStatsHandler).AsSingle();
     }
 }

@@ -56,23 +56,23 @@ public class WinPopup : MonoBehaviour
         _backImage.DOScale(Vector3.one * 1.2f, 0.4f)
             .OnComplete(() => { _backImage.transform.DOScale(Vector3.one, 0.2f); });
 
-        Sequence sq = DOTween.Sequence();
+        Sequence badgeSequence = DOTween.Sequence();
         _badget.localScale = Vector3.one * 0.1f;
         // The badge runs 1.2, 0.8, 1.1, 0.9, 1 while its text runs 0.8, 1.2, 0.9, 1.1, 1, so the
         // two bounce against each other, 1.1s each.
-        sq.Append(_badget.DOScale(Vector3.one * 1.2f, 0.2f));
-        sq.Append(_badget.DOScale(Vector3.one * 0.8f, 0.2f));
-        sq.Append(_badget.DOScale(Vector3.one * 1.1f, 0.2f));
-        sq.Append(_badget.DOScale(Vector3.one * 0.9f, 0.2f));
-        sq.Append(_badget.DOScale(Vector3.one * 1f, 0.3f));
+        badgeSequence.Append(_badget.DOScale(Vector3.one * 1.2f, 0.2f));
+        badgeSequence.Append(_badget.DOScale(Vector3.one * 0.8f, 0.2f));
+        badgeSequence.Append(_badget.DOScale(Vector3.one * 1.1f, 0.2f));
+        badgeSequence.Append(_badget.DOScale(Vector3.one * 0.9f, 0.2f));
+        badgeSequence.Append(_badget.DOScale(Vector3.one * 1f, 0.3f));
 
-        Sequence sq1 = DOTween.Sequence();
+        Sequence textSequence = DOTween.Sequence();
         _textBaget.localScale = Vector3.one * 0.1f;
-        sq1.Append(_textBaget.DOScale(Vector3.one * 0.8f, 0.2f));
-        sq1.Append(_textBaget.DOScale(Vector3.one * 1.2f, 0.2f));
-        sq1.Append(_textBaget.DOScale(Vector3.one * 0.9f, 0.2f));
-        sq1.Append(_textBaget.DOScale(Vector3.one * 1.1f, 0.2f));
-        sq1.Append(_textBaget.DOScale(Vector3.one * 1f, 0.3f));
+        textSequence.Append(_textBaget.DOScale(Vector3.one * 0.8f, 0.2f));
+        textSequence.Append(_textBaget.DOScale(Vector3.one * 1.2f, 0.2f));
+        textSequence.Append(_textBaget.DOScale(Vector3.one * 0.9f, 0.2f));
+        textSequence.Append(_textBaget.DOScale(Vector3.one * 1.1f, 0.2f));
+        textSequence.Append(_textBaget.DOScale(Vector3.one * 1f, 0.3f));
     }
 
     IEnumerator WaitForAnimation()

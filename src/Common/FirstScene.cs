@@ -170,15 +170,15 @@ namespace Common
 
             // Waits until the main menu scene is valid before making it active and unloading this
             // scene.
-            var s = SceneManager.GetSceneByName(SceneConstsName.MainMenu);
+            var mainMenuScene = SceneManager.GetSceneByName(SceneConstsName.MainMenu);
 
-            while (!s.IsValid())
+            while (!mainMenuScene.IsValid())
             {
                 yield return null;
             }
 
             Destroy(gameObject, 0.2f);
-            SceneManager.SetActiveScene(s);
+            SceneManager.SetActiveScene(mainMenuScene);
 
             SceneManager.UnloadSceneAsync(SceneManager.GetSceneByName(SceneConstsName.FirstScene));
             

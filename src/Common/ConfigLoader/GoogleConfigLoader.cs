@@ -23,8 +23,7 @@ namespace Common.ConfigLoader
                 ListEntry.CustomElementCollection collection = item.Elements;
                 for(int i=0; i < collection.Count; i++)
                 {
-                    var e = collection[i];
-                    Debug.Log(e.Value);
+                    Debug.Log(collection[i].Value);
                 }
             }
         }

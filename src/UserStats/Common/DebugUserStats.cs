@@ -35,10 +35,10 @@ namespace UserStats.Common
             _userStatsHandler = new UserStatsHandler(_scoreConfig, _goldConfig, _winLoseInRowConfig, _userStatsDataSteam);
             // The leaderboard arrives through a callback; until it fires, _leaderBoard stays null
             // and OnGUI skips the third column.
-            _userStatsHandler.GetLeaderBoard(GetLeaderBoard, false);
+            _userStatsHandler.GetLeaderBoard(SetLeaderBoard, false);
         }
 
-        private void GetLeaderBoard(List<LeaderboardUsers> list)
+        private void SetLeaderBoard(List<LeaderboardUsers> list)
         {
             _leaderBoard = list;
         }

@@ -19,11 +19,11 @@ namespace UserStats.Common
 
         public UserStatsHandler(ScoreConfig scoreConfig, 
             GoldConfig goldConfig, WinLoseInRow winLoseInRow, 
-            IUserStatsData achievement)
+            IUserStatsData userStats)
         {
             _scoreConfig = scoreConfig;
             _goldConfig = goldConfig;
-            _userStats = achievement;
+            _userStats = userStats;
             _winLoseInRowConfig = winLoseInRow;
 
             // Loads as soon as it is built; callers need no separate initialisation step.
@@ -45,9 +45,9 @@ namespace UserStats.Common
 
         public void IncrementGoldByValue(int value)
         {
-            int lastScore = TotalGold;
-            int currentScore = lastScore + value;
-            _userStats.SetCurrentStat("TotalGold", currentScore);
+            int lastGold = TotalGold;
+            int currentGold = lastGold + value;
+            _userStats.SetCurrentStat("TotalGold", currentGold);
         }
 
         public void GetLeaderBoard(Action<List<LeaderboardUsers>> callBack, bool forceUpdate)

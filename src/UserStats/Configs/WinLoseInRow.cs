@@ -29,8 +29,7 @@ namespace UserStats.Configs
                 var item = (ListEntry)dataRow;
                 var list = item.Elements;
 
-                Row stat = new Row(int.Parse(list[1].Value), int.Parse(list[0].Value));
-                _stats.Add(stat);
+                _stats.Add(new Row(int.Parse(list[1].Value), int.Parse(list[0].Value)));
             }
 
             // Sorted by Score for consistency with the gold table; the range query below works on

@@ -30,8 +30,7 @@ namespace UserStats.Gold
                 var item = (Google.GData.Spreadsheets.ListEntry)dataRow;
                 var list = item.Elements;
 
-                GoldStat stat = new GoldStat(int.Parse(list[1].Value), int.Parse(list[0].Value));
-                _stats.Add(stat);
+                _stats.Add(new GoldStat(int.Parse(list[1].Value), int.Parse(list[0].Value)));
             }
 
             // GetRewardForPoints relies on ascending Score to return the lowest threshold above
