@@ -106,9 +106,8 @@ public class AvatarHandler : MonoBehaviour
         }
         else if (_RandomAvatar)
         {
-            int skinID = RandomUtils.GetRadomExpect(0, _animationConfig.SpineAnimationSettings.Count,
+            _idForThisAvatar = RandomUtils.GetRadomExpect(0, _animationConfig.SpineAnimationSettings.Count,
                 UserInfo.SkinID);
-            _idForThisAvatar = skinID;
         }
         else
         {
@@ -149,14 +148,14 @@ public class AvatarHandler : MonoBehaviour
 
         _idForThisAvatar = id;
 
-        string skinID = string.Empty;
+        string skinName = string.Empty;
 
         // id must be a valid index into SpineAnimationSettings, or this throws.
-        skinID = _animationConfig.SpineAnimationSettings[_idForThisAvatar].Eyes.AnimationSkinName;
+        skinName = _animationConfig.SpineAnimationSettings[_idForThisAvatar].Eyes.AnimationSkinName;
 
-        SkinName = skinID;
+        SkinName = skinName;
 
-        _eyes.initialSkinName = skinID;
+        _eyes.initialSkinName = skinName;
 
         // Changing initialSkinName alone does not reskin a graphic that is already built, so the
         // skin is also set on the skeleton.
@@ -167,7 +166,7 @@ public class AvatarHandler : MonoBehaviour
 
         if (_eyes.IsValid)
         {
-            _eyes.Skeleton.SetSkin(skinID);
+            _eyes.Skeleton.SetSkin(skinName);
             _eyes.Skeleton.SetToSetupPose();
         }
 
@@ -200,9 +199,9 @@ public class AvatarHandler : MonoBehaviour
     public void UpdateAnimationState()
     {
 
-        string skinID = _animationConfig.SpineAnimationSettings[_idForThisAvatar].Eyes.AnimationSkinName;
+        string skinName = _animationConfig.SpineAnimationSettings[_idForThisAvatar].Eyes.AnimationSkinName;
 
-        _eyes.AnimationState.SetAnimation(0, skinID, true);
+        _eyes.AnimationState.SetAnimation(0, skinName, true);
 
         _eyes.Clear();
         _eyes.Skeleton.SetSlotsToSetupPose();

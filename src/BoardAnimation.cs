@@ -63,13 +63,13 @@ public class BoardAnimation : MonoBehaviour
         var bcpos = BackgroundForCookies.transform.position;
         var rt = BackgroundForCookies.transform;
         rt.position += Vector3.down * 15;
-        var seq2 = DOTween.Sequence();
-        seq2.Append(rt.DOMove(bcpos, 1.2f).SetEase(Ease.OutExpo));
+        var backgroundSeq = DOTween.Sequence();
+        backgroundSeq.Append(rt.DOMove(bcpos, 1.2f).SetEase(Ease.OutExpo));
 
         // Scaled to zero first so the avatar stays hidden through the 0.5 s delay before it grows.
         _avatar.localScale = Vector3.zero;
-        var seq3 = DOTween.Sequence();
-        seq3.Append(_avatar.DOScale(Vector3.one, 0.7f).SetEase(Ease.OutBack)).SetDelay(0.5f);
+        var avatarSeq = DOTween.Sequence();
+        avatarSeq.Append(_avatar.DOScale(Vector3.one, 0.7f).SetEase(Ease.OutBack)).SetDelay(0.5f);
     }
 
     private void VertAnim()
@@ -93,11 +93,11 @@ public class BoardAnimation : MonoBehaviour
         var bcpos = BackgroundForCookies.transform.position;
         var rt = BackgroundForCookies.transform;
         rt.position += Vector3.down * 15;
-        var seq2 = DOTween.Sequence();
-        seq2.Append(rt.DOMove(bcpos, 1.5f).SetEase(Ease.OutExpo));
+        var backgroundSeq = DOTween.Sequence();
+        backgroundSeq.Append(rt.DOMove(bcpos, 1.5f).SetEase(Ease.OutExpo));
 
-        // Each later cell starts its scale tween 0.005 s later. On a 10x10 board the last one
-        // starts at 1.2 + 99 × 0.005 = 1.695 s.
+        // Each later cell's first scale step lasts 0.005 s longer. On a 10x10 board the last one
+        // lasts 1.2 + 99 × 0.005 = 1.695 s.
         float time = 1.2f;
         for (int i = 0; i < _board.GetLength(0); i++)
         {

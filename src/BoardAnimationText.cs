@@ -11,12 +11,12 @@ public class BoardAnimationText : MonoBehaviour
         Text.text = txt;
         transform.position = pos + _offset;
         // The scale is read before zeroing so the pop returns to the object's own scale.
-        var s = transform.localScale;
+        var scale = transform.localScale;
         var seq = DOTween.Sequence();
         transform.localScale = Vector3.zero;
-        seq.Append(transform.DOScale(s, 0.2f));
-        seq.Append(transform.DOScale(s - Vector3.one * 0.01f, 0.2f));
-        seq.Append(transform.DOScale(s - Vector3.one * 0.005f, 0.2f));
+        seq.Append(transform.DOScale(scale, 0.2f));
+        seq.Append(transform.DOScale(scale - Vector3.one * 0.01f, 0.2f));
+        seq.Append(transform.DOScale(scale - Vector3.one * 0.005f, 0.2f));
         seq.Append(transform.DOMoveY(transform.position.y + 30, 12));
         // Joined tweens start with the 12 s rise, so the text shrinks and fades out within its
         // first 0.5 s.

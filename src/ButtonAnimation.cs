@@ -56,7 +56,7 @@ public class ButtonAnimation : MonoBehaviour
     {
         // A disabled button ignores hover, release and click. Without a Button component,
         // everything counts as active.
-        if (IsButtonInActive())
+        if (IsButtonInactive())
         {
             return;
         }
@@ -72,20 +72,20 @@ public class ButtonAnimation : MonoBehaviour
 
         if (!IsLightIn3d)
         {
-            HoveUiLight();
+            HoverUiLight();
         }
         else
         {
-            Hove3DLight();
+            Hover3DLight();
         }
     }
 
-    private bool IsButtonInActive()
+    private bool IsButtonInactive()
     {
         return _btn != null && !_btn.IsInteractable();
     }
 
-    private void HoveUiLight()
+    private void HoverUiLight()
     {
         Light.gameObject.SetActive(true);
         // UI and 3D light use different start and end points because their units differ.
@@ -93,7 +93,7 @@ public class ButtonAnimation : MonoBehaviour
         Light.DOLocalMove(new Vector3(111, 74, 0), 2f);
     }
 
-    private void Hove3DLight()
+    private void Hover3DLight()
     {
         Light.gameObject.SetActive(true);
         Light.position = new Vector3(-1, -1, 0);
@@ -102,7 +102,7 @@ public class ButtonAnimation : MonoBehaviour
 
     public void OnReleaseHover()
     {
-        if (IsButtonInActive())
+        if (IsButtonInactive())
         {
             return;
         }
@@ -116,7 +116,7 @@ public class ButtonAnimation : MonoBehaviour
     
     public void OnClick()
     {
-        if (IsButtonInActive())
+        if (IsButtonInactive())
         {
             return;
         }
@@ -131,7 +131,7 @@ public class ButtonAnimation : MonoBehaviour
 
     public void OnClickWithAnimationNotFinished()
     {
-        if (IsButtonInActive())
+        if (IsButtonInactive())
         {
             return;
         }
@@ -151,7 +151,7 @@ public class ButtonAnimation : MonoBehaviour
 
     public void GrowAnimation()
     {
-        if (IsButtonInActive())
+        if (IsButtonInactive())
         {
             return;
         }
@@ -160,8 +160,6 @@ public class ButtonAnimation : MonoBehaviour
 
         // Scale starts at zero, and OutBack briefly overshoots 1 before settling.
         transform.localScale = Vector3.zero;
-
-        Image img = transform.GetComponent<Image>();
 
         transform.DOScale(Vector3.one, time).SetEase(Ease.OutBack);
     }

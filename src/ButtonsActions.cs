@@ -17,10 +17,10 @@ public class ButtonsActions : MonoBehaviour
 
         if (Lobby == null)
         {
-            var lobbyTag = GameObject.FindGameObjectWithTag("LobbyManager");
-            if (lobbyTag != null)
+            var lobbyObject = GameObject.FindGameObjectWithTag("LobbyManager");
+            if (lobbyObject != null)
             {
-                Lobby = lobbyTag.GetComponent<LobbyManager>();
+                Lobby = lobbyObject.GetComponent<LobbyManager>();
             }
         }
 

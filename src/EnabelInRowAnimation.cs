@@ -48,7 +48,7 @@ public class EnabelInRowAnimation : MonoBehaviour
         }
     }
 
-    private void Enable(Transform tr, bool val)
+    private void Enable(Transform tr, bool show)
     {
         Image im = tr.GetComponent<Image>();
         Sequence sq = DOTween.Sequence();
@@ -56,7 +56,7 @@ public class EnabelInRowAnimation : MonoBehaviour
         // state.
         tr.DOComplete(false);
         
-        if (val)
+        if (show)
         {
             // Appear: fade in, overshoot to 1.2 then settle at 1, while a separate sequence
             // wobbles rotation +10, -10, back to 0.
@@ -65,10 +65,10 @@ public class EnabelInRowAnimation : MonoBehaviour
             sq.Append(tr.DOScale(Vector3.one * 1.2f, 0.3f));
             sq.Append(tr.DOScale(Vector3.one * 1f, 0.4f));
 
-            Sequence sq2 = DOTween.Sequence();
-            sq2.Append(tr.DOLocalRotate(Vector3.forward * 10, 0.2f).SetDelay(0.2f).SetEase(Ease.InSine));
-            sq2.Append(tr.DOLocalRotate(Vector3.forward * -10, 0.3f).SetEase(Ease.InSine));
-            sq2.Append(tr.DOLocalRotate(Vector3.forward * 0, 0.2f).SetEase(Ease.InSine));
+            Sequence wobbleSq = DOTween.Sequence();
+            wobbleSq.Append(tr.DOLocalRotate(Vector3.forward * 10, 0.2f).SetDelay(0.2f).SetEase(Ease.InSine));
+            wobbleSq.Append(tr.DOLocalRotate(Vector3.forward * -10, 0.3f).SetEase(Ease.InSine));
+            wobbleSq.Append(tr.DOLocalRotate(Vector3.forward * 0, 0.2f).SetEase(Ease.InSine));
         }
         else
         {

@@ -41,18 +41,18 @@ public class MeshAnimation : MonoBehaviour
         // Shrinks the window by ten percent, so a time of 0.6 runs as 0.54: a 0.405 s spin, then a
         // 0.54 s spin.
         time *= 0.9f;
-        var s1 = ChildMesh.DORotate((Vector3.forward + Vector3.up) * 720, time - (time / 4), RotateMode.FastBeyond360);
-        var s2 = DOTween.Sequence();
-        s2.Append(s1);
-        s2.Append(ChildMesh.DORotate((Vector3.forward + Vector3.up) * 180, time, RotateMode.FastBeyond360).OnComplete(delegate
+        var firstSpin = ChildMesh.DORotate((Vector3.forward + Vector3.up) * 720, time - (time / 4), RotateMode.FastBeyond360);
+        var spinSeq = DOTween.Sequence();
+        spinSeq.Append(firstSpin);
+        spinSeq.Append(ChildMesh.DORotate((Vector3.forward + Vector3.up) * 180, time, RotateMode.FastBeyond360).OnComplete(delegate
         {
             ChildMesh.transform.rotation = Quaternion.Euler(Vector3.zero);
         }));
-        var s = DOTween.Sequence();
+        var scaleSeq = DOTween.Sequence();
         // The scale-up waits out the first spin (three quarters of the time), then takes a quarter
         // each way: up to 1.5, then down to 0.8.
-        s.Append(Parent.DOScale(Vector3.one * 1.5f, time / 4).SetDelay(time - (time / 4)));
-        s.Append(Parent.DOScale(Vector3.one * 0.8f, time / 4));
+        scaleSeq.Append(Parent.DOScale(Vector3.one * 1.5f, time / 4).SetDelay(time - (time / 4)));
+        scaleSeq.Append(Parent.DOScale(Vector3.one * 0.8f, time / 4));
 
 
         // Waits twice the shrunk time, which covers both spins back to back, before it forces the
@@ -82,15 +82,15 @@ public class MeshAnimation : MonoBehaviour
     /// </summary>
     public void StartPomp(float delay = 0, bool updateMesh = false)
     {
-        var s = DOTween.Sequence();
-        s.Append(_currentSprite.transform.DOScale(Vector3.one * 0.5f, 0.5f).SetDelay(delay));
+        var seq = DOTween.Sequence();
+        seq.Append(_currentSprite.transform.DOScale(Vector3.one * 0.5f, 0.5f).SetDelay(delay));
         if (updateMesh)
         {
-            s.Join(ChildMesh.DOScale(Vector3.one, 0.5f));
+            seq.Join(ChildMesh.DOScale(Vector3.one, 0.5f));
         }
 
-        s.Append(_currentSprite.transform.DOScale(Vector3.one * 1.2f, 0.3f));
-        s.Append(_currentSprite.transform.DOScale(Vector3.one * 0.9f, 0.3f).OnComplete(ConfitnuesScale));
+        seq.Append(_currentSprite.transform.DOScale(Vector3.one * 1.2f, 0.3f));
+        seq.Append(_currentSprite.transform.DOScale(Vector3.one * 0.9f, 0.3f).OnComplete(ConfitnuesScale));
     }
 
     /// <summary>

@@ -102,11 +102,11 @@ public class MusicManager : MonoBehaviour
         }
     }
 
-    private AudioMixerGroup GetAudioMixer(Sound config)
+    private AudioMixerGroup GetAudioMixer(Sound sound)
     {
         AudioMixerGroup output = null;
 
-        switch (config.Group)
+        switch (sound.Group)
         {
             case SoundGroup.Music:
                 output = Config.Music;
@@ -127,10 +127,10 @@ public class MusicManager : MonoBehaviour
 
     private AudioSource CreateAudioSource(string nameGameObject, AudioMixerGroup group, bool isLoop, AudioClip clip)
     {
-        var gameObject = new GameObject(nameGameObject);
-        gameObject.transform.parent = transform;
-        gameObject.transform.position = Vector3.zero;
-        var audioSource = gameObject.AddComponent<AudioSource>();
+        var sourceObject = new GameObject(nameGameObject);
+        sourceObject.transform.parent = transform;
+        sourceObject.transform.position = Vector3.zero;
+        var audioSource = sourceObject.AddComponent<AudioSource>();
         audioSource.outputAudioMixerGroup = group;
         audioSource.loop = isLoop;
         audioSource.playOnAwake = false;

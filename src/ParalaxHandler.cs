@@ -30,10 +30,10 @@ public class ParalaxHandler : MonoBehaviour
     /// </summary>
     void LateUpdate()
     {
-        Vector3 startCam = Camera.main.transform.position;
+        Vector3 cameraPos = Camera.main.transform.position;
         for (int i = 0; i < _pralaxElements.Count; i++)
         {
-            UpdateParalaxPosition(_pralaxElements[i], startCam);
+            UpdateParalaxPosition(_pralaxElements[i], cameraPos);
         }
     }
 
@@ -42,8 +42,6 @@ public class ParalaxHandler : MonoBehaviour
         camera.z = el.Object.transform.position.z;
         // Example: start x 0, camera moved 10 to the right, power 0.3, so the layer moves to x 3.
         Vector3 targetPos = Vector3.Lerp(el._startPos, camera - el._startDif, el.paralaxPower);
-        
-        Vector3 speed = Vector3.zero;
         
         el.Object.transform.position = targetPos;
         el._previousPos = el.Object.transform.position;

@@ -77,11 +77,11 @@ public class SpriteAnimation : MonoBehaviour
 
     public void StartPomp(float delay = 0)
     {
-        var s = DOTween.Sequence();
-        s.Append(transform.DOScale(Vector3.one * 0.9f, 0.3f).SetDelay(delay));
-        s.Append(transform.DOScale(Vector3.one * 0.5f, 0.3f));
-        s.Append(transform.DOScale(Vector3.one * 1.2f, 0.3f));
-        s.Append(transform.DOScale(Vector3.one * 0.9f, 0.3f).OnComplete(ConfitnuesScale));
+        var seq = DOTween.Sequence();
+        seq.Append(transform.DOScale(Vector3.one * 0.9f, 0.3f).SetDelay(delay));
+        seq.Append(transform.DOScale(Vector3.one * 0.5f, 0.3f));
+        seq.Append(transform.DOScale(Vector3.one * 1.2f, 0.3f));
+        seq.Append(transform.DOScale(Vector3.one * 0.9f, 0.3f).OnComplete(ConfitnuesScale));
     }
 
     private void ConfitnuesScale()

@@ -27,29 +27,29 @@ public class SquashAnimation : ClicableAnimation
             AppearChar.Appear();
         }
 
-        var isVerticalMultiplier = 1.0f;
+        var direction = 1.0f;
        
         if (isVerticale)
         {
-            isVerticalMultiplier = -1f;
+            direction = -1f;
         }
 
-        var seq =  DOTween.Sequence();
-        var seq1 = DOTween.Sequence();
+        var seqX =  DOTween.Sequence();
+        var seqY = DOTween.Sequence();
         var defaultScale = transform.localScale;
-        seq.Append(transform.DOScaleX(defaultScale.x - 0.1f * isVerticalMultiplier, 0.2f));
-        seq.Append(transform.DOScaleX(defaultScale.x + 0f* isVerticalMultiplier, 0.2f));
-        seq.Append(transform.DOScaleX(defaultScale.x - 0.05f* isVerticalMultiplier, 0.2f));
-        seq.Append(transform.DOScaleX(defaultScale.x + 0f* isVerticalMultiplier, 0.2f));
-        seq.Append(transform.DOScaleX(defaultScale.x - 0.025f* isVerticalMultiplier, 0.2f));
-        seq.Append(transform.DOScaleX(defaultScale.x + 0f* isVerticalMultiplier, 0.2f));
+        seqX.Append(transform.DOScaleX(defaultScale.x - 0.1f * direction, 0.2f));
+        seqX.Append(transform.DOScaleX(defaultScale.x + 0f* direction, 0.2f));
+        seqX.Append(transform.DOScaleX(defaultScale.x - 0.05f* direction, 0.2f));
+        seqX.Append(transform.DOScaleX(defaultScale.x + 0f* direction, 0.2f));
+        seqX.Append(transform.DOScaleX(defaultScale.x - 0.025f* direction, 0.2f));
+        seqX.Append(transform.DOScaleX(defaultScale.x + 0f* direction, 0.2f));
 
-        seq1.Append(transform.DOScaleY(defaultScale.y + 0.1f * isVerticalMultiplier, 0.2f));
-        seq1.Append(transform.DOScaleY(defaultScale.y + 0f * isVerticalMultiplier, 0.2f));
-        seq1.Append(transform.DOScaleY(defaultScale.y + 0.05f * isVerticalMultiplier, 0.2f));
-        seq1.Append(transform.DOScaleY(defaultScale.y + 0f * isVerticalMultiplier, 0.2f));
-        seq1.Append(transform.DOScaleY(defaultScale.y + 0.025f * isVerticalMultiplier, 0.2f));
-        seq1.Append(transform.DOScaleY(defaultScale.y + 0f * isVerticalMultiplier, 0.2f));
+        seqY.Append(transform.DOScaleY(defaultScale.y + 0.1f * direction, 0.2f));
+        seqY.Append(transform.DOScaleY(defaultScale.y + 0f * direction, 0.2f));
+        seqY.Append(transform.DOScaleY(defaultScale.y + 0.05f * direction, 0.2f));
+        seqY.Append(transform.DOScaleY(defaultScale.y + 0f * direction, 0.2f));
+        seqY.Append(transform.DOScaleY(defaultScale.y + 0.025f * direction, 0.2f));
+        seqY.Append(transform.DOScaleY(defaultScale.y + 0f * direction, 0.2f));
 
         FinishedAnimation();
         yield break;

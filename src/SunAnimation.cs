@@ -66,10 +66,10 @@ public class SunAnimation : ClicableAnimation
     
     private void SetHide(SkeletonAnimation anim)
     {
-        var happyAnim = _config.GetSkinForShip(1).Eyes.States.Out;
-        var happySkin = _config.GetSkinForShip(1).Eyes.AnimationSkinName;
-        anim.AnimationName = happyAnim;
-        anim.Skeleton.SetSkin(happySkin);
+        var hideAnim = _config.GetSkinForShip(1).Eyes.States.Out;
+        var hideSkin = _config.GetSkinForShip(1).Eyes.AnimationSkinName;
+        anim.AnimationName = hideAnim;
+        anim.Skeleton.SetSkin(hideSkin);
         
     }
 }

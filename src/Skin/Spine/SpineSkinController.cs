@@ -112,7 +112,7 @@ namespace Skin.Spine
             }
         }
 
-        private void CreateServelet(GameObject g)
+        private void CreateServelet(GameObject prefab)
         {
             // Only one servelete exists per controller; the previous one is destroyed first.
             if (_servelete != null)
@@ -120,7 +120,7 @@ namespace Skin.Spine
                 Destroy(_servelete.gameObject);
             }
 
-            GameObject servelet = Instantiate(g);
+            GameObject servelet = Instantiate(prefab);
             // It is parented to this object's parent, not to the controller, and placed 0.23 units
             // forward along z.
             servelet.transform.parent = transform.parent;

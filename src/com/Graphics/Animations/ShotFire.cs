@@ -36,8 +36,8 @@ namespace com.Graphics.Animations
             var lastBullet = GetBullet(pos, random,out effect);
 
             //Events after fire; each shot keeps its own particle
-            var destroyBullet = Instantiate(effect.Particle);
-            destroyBullet.SetActive(false);
+            var particle = Instantiate(effect.Particle);
+            particle.SetActive(false);
 
             var tweenTime = 0.6f;
             var anim = lastBullet.GetComponent<MeshAnimation>();
@@ -73,19 +73,19 @@ namespace com.Graphics.Animations
                     }
 
                     // A hit shows no particle, so it goes at once.
-                    Destroy(destroyBullet);
+                    Destroy(particle);
                     callBack.Invoke(lastBullet);
                 }
                 else
                 {
                     // Turns the particle off and on again, so its effects restart from the
                     // beginning at the landing point.
-                    destroyBullet.gameObject.SetActive(false);
-                    destroyBullet.gameObject.SetActive(true);
+                    particle.gameObject.SetActive(false);
+                    particle.gameObject.SetActive(true);
                     lastBullet.gameObject.SetActive(false);
                     var offcet = Vector3.zero;
-                    destroyBullet.transform.position = lastBullet.transform.position + offcet;
-                    Destroy(destroyBullet, 10);
+                    particle.transform.position = lastBullet.transform.position + offcet;
+                    Destroy(particle, 10);
                     callBack.Invoke(lastBullet);
                 }
             });
@@ -127,8 +127,7 @@ namespace com.Graphics.Animations
             var lastBullet = Instantiate(effect.MeshAnimation.gameObject);
             _listOfFiredBullets.Add(lastBullet);
             lastBullet.gameObject.SetActive(true);
-            var endPos = pos + new Vector3(random.x, random.y, -8);
-            lastBullet.transform.position = endPos;
+            lastBullet.transform.position = pos + new Vector3(random.x, random.y, -8);
             effectOut = effect;
             return lastBullet;
         }
