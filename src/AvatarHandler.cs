@@ -130,7 +130,7 @@ public class AvatarHandler : MonoBehaviour
         {
             if (!_isMyAvatar)
             {
-                // In a local game the opponent's avatar starts fully transparent; IsPlaying fades
+                // In a local game the opponent's avatar starts fully transparent; ShowPlaying fades
                 // it back in.
                 _eyes.DOFade(0f, 0f);
                 _renderer.color = new Color(_renderer.color.r, _renderer.color.g, _renderer.color.b, 0f);
@@ -262,7 +262,7 @@ public class AvatarHandler : MonoBehaviour
         SignSubscriptions();
     }
 
-    public void IsPlaying()
+    public void ShowPlaying()
     {
         KillWaitingAnimation(true);
 
@@ -280,13 +280,13 @@ public class AvatarHandler : MonoBehaviour
         }
     }
 
-    public void IsWaiting()
+    public void ShowWaiting()
     {
         KillWaitingAnimation(true);
         _text.text = string.Empty;
         _eyes.DOFade(0, 1f);
         _renderer.DOFade(0, 1f);
-        // Waiting shrinks the avatar to 65% and fades it out; IsPlaying scales it back to 1.
+        // Waiting shrinks the avatar to 65% and fades it out; ShowPlaying scales it back to 1.
         _rectTransform.DOScale(Vector3.one * 0.65f, 1f);
     }
 

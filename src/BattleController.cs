@@ -480,8 +480,8 @@ public class BattleController : MonoBehaviour
 		if (_avatarHandlerEnemy != null && 
 			!firstMove)
 		{
-			_avatarHandlerPlayer.IsPlaying();
-			_avatarHandlerEnemy.IsWaiting();
+			_avatarHandlerPlayer.ShowPlaying();
+			_avatarHandlerEnemy.ShowWaiting();
 		}
 
 		State = BATTLE_CONTROLLER_STATE.MOVE_TO_SHOOT_POS;
@@ -579,8 +579,8 @@ public class BattleController : MonoBehaviour
 			if (!_avatarHandlerPlayer.gameObject.activeSelf)
 				_avatarHandlerPlayer.gameObject.SetActive(true);
 
-			_avatarHandlerEnemy.IsPlaying();
-			_avatarHandlerPlayer.IsWaiting();
+			_avatarHandlerEnemy.ShowPlaying();
+			_avatarHandlerPlayer.ShowWaiting();
 		}
 		State = BATTLE_CONTROLLER_STATE.MOVE_TO_WATCH_ENEMY_MOVE_POS;
 	}

@@ -193,7 +193,7 @@ public class MusicManager : MonoBehaviour
     /// Plays the unit idle clip under the key "1", so the config must contain a unit with that
     /// name.
     /// </summary>
-    public void PlayerUnitIdleForSoundSettings()
+    public void PlayUnitIdleForSoundSettings()
     {
         PlayCharState("1", _audioUnitIdleSources);
     }

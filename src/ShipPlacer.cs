@@ -846,7 +846,7 @@ public class ShipPlacer
 					{
 						if(cell.ship != null)
 						{
-							AddOnOrderEffect(cell.ship, effect);
+							AddOnBorderEffect(cell.ship, effect);
 						}
 						else
 						{
@@ -858,7 +858,7 @@ public class ShipPlacer
 		}
 	}
 
-	public static void AddOnOrderEffect(Ship s, CellKeeper.VISUAL_EFFECT effect)
+	public static void AddOnBorderEffect(Ship s, CellKeeper.VISUAL_EFFECT effect)
 	{
 		for (int i = 0; i < s.Cells.Count; i++)
 		{
