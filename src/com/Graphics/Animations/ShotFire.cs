@@ -83,8 +83,7 @@ namespace com.Graphics.Animations
                     particle.gameObject.SetActive(false);
                     particle.gameObject.SetActive(true);
                     lastBullet.gameObject.SetActive(false);
-                    var offcet = Vector3.zero;
-                    particle.transform.position = lastBullet.transform.position + offcet;
+                    particle.transform.position = lastBullet.transform.position;
                     Destroy(particle, 10);
                     callBack.Invoke(lastBullet);
                 }
